@@ -4,6 +4,8 @@ using ProtoBuf;
 /// Adds no fields or behaviour of its own; the stat changes come from the four values on PowerBuff.
 /// </summary>
 [ProtoContract]
+[ProtoInclude(10, typeof(BraveBuff))]
+[ProtoInclude(11, typeof(CourageBuff))]
 public class AttackPowerBuff : PowerBuff
 {
     public AttackPowerBuff(){}

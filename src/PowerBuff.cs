@@ -1,6 +1,7 @@
 using ProtoBuf;
 
 [ProtoContract]
+[ProtoInclude(10, typeof(AttackPowerBuff))]
 public class PowerBuff : Buff
 {
     /// <summary>

@@ -1,0 +1,68 @@
+// The example plays Unity's part and no more: it registers the game's scenes, built in code from the game's own
+// components (art is left out), loads the first one and runs the frame loop at a fixed 1/30 s step, reading one
+// command a line from standard input and running one frame after each.
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    public static int Main()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene(Scenes.First);
+        Engine.Step(FrameTime);
+        Console.WriteLine("Scene " + SceneManager.GetActiveScene().name + " loaded");
+
+        bool anyCommand = false;
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            anyCommand = true;
+            if (words[0] == "quit") break;
+            int frames = Run(words);
+            for (int i = 0; i < frames; i++) Engine.Step(FrameTime);
+        }
+        if (!anyCommand) for (int i = 0; i < 90; i++) Engine.Step(FrameTime);
+        Console.WriteLine("Ended after " + Time.frameCount + " frames");
+        return 0;
+    }
+
+    /// <summary>Carries out one command and returns the number of frames to run after it.</summary>
+    static int Run(string[] words)
+    {
+        switch (words[0])
+        {
+            case "frames":
+                return int.Parse(words[1], CultureInfo.InvariantCulture);
+            case "send":
+                GameObject target = Find(words[1]);
+                if (target != null) target.SendMessage(words[2], words.Length > 3 ? Argument(words[3]) : null);
+                return 1;
+            default:
+                Console.WriteLine("Unknown command: " + words[0]);
+                return 1;
+        }
+    }
+
+    static GameObject Find(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        if (go == null) Console.WriteLine("No active object at " + path);
+        return go;
+    }
+
+    static object Argument(string word)
+    {
+        int i;
+        float f;
+        if (int.TryParse(word, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) return i;
+        if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) return f;
+        return word;
+    }
+}

@@ -1,0 +1,33 @@
+// The scenes that Unity would load from the game's scene files, built in code from the game's own components with
+// what the inspector would hold in their fields.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Scenes
+{
+    public const string First = "Main";
+
+    public static void Register()
+    {
+        SceneManager.Register(First, BuildMain);
+    }
+
+    static void BuildMain()
+    {
+        var npc = Build<GenericCharacter>("Villager");
+        Inspector.Set(npc, "m_stats", new CharacterStats { MaxHealth = 120, MaxEnergy = 40, Armor = 5 });
+        Inspector.Set(npc, "m_level", 3);
+        npc.HealthDepleted += c => Debug.Log(c.name + " died");
+        npc.gameObject.SetActive(true);
+        Debug.Log("Villager ready: level " + npc.Level + ", health " + npc.Health + "/" + npc.Stats.MaxHealth + ", energy " + npc.Energy + "/" + npc.Stats.MaxEnergy);
+    }
+
+    /// <summary>A new inactive object with one component, so that its fields are set before Awake runs.</summary>
+    static T Build<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+}

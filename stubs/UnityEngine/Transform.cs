@@ -1,0 +1,189 @@
+// Stand-in for Unity's Transform: a real hierarchy with local values and world maths derived from them.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> Children = new List<Transform>();
+        Transform m_parent;
+        Vector3 m_localPosition = Vector3.zero;
+        Quaternion m_localRotation = Quaternion.identity;
+        Vector3 m_localScale = Vector3.one;
+
+        internal void CopyLocal(Transform source)
+        {
+            m_localPosition = source.m_localPosition;
+            m_localRotation = source.m_localRotation;
+            m_localScale = source.m_localScale;
+        }
+
+        internal virtual void TakeOver(Transform old)
+        {
+            CopyLocal(old);
+            m_parent = old.m_parent;
+            if (m_parent != null) m_parent.Children[m_parent.Children.IndexOf(old)] = this;
+            foreach (Transform child in old.Children) { child.m_parent = this; Children.Add(child); }
+            old.Children.Clear();
+        }
+
+        public Transform parent { get { return m_parent; } set { SetParent(value); } }
+
+        public void SetParent(Transform p) { SetParent(p, true); }
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == m_parent) return;
+            bool wasActive = gameObject.activeInHierarchy;
+            Vector3 pos = position;
+            Quaternion rot = rotation;
+            Vector3 scale = lossyScale;
+            if (m_parent != null) m_parent.Children.Remove(this);
+            m_parent = p;
+            if (p != null) p.Children.Add(this);
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+                m_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            gameObject.ActiveChanged(wasActive);
+        }
+
+        static float Div(float a, float b) { return b == 0f ? a : a / b; }
+
+        public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+        public int childCount { get { return Children.Count; } }
+        public Transform GetChild(int index) { return Children[index]; }
+        public IEnumerator GetEnumerator() { return Children.ToList().GetEnumerator(); }
+        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.Children.IndexOf(this); }
+
+        public void SetSiblingIndex(int index)
+        {
+            if (m_parent == null) return;
+            m_parent.Children.Remove(this);
+            m_parent.Children.Insert(Mathf.Clamp(index, 0, m_parent.Children.Count), this);
+        }
+
+        public void SetAsFirstSibling() { SetSiblingIndex(0); }
+        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+        public void DetachChildren() { foreach (Transform c in Children.ToList()) c.SetParent(null); }
+
+        /// <summary>Finds a child by name, or a descendant by a path of names separated by '/'; inactive ones too.</summary>
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (string part in path.Split('/'))
+            {
+                t = t.Children.FirstOrDefault(c => c.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        public Transform FindChild(string path) { return Find(path); }
+
+        public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+        public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
+        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
+
+        public Vector3 position
+        {
+            get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
+            set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+            set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+        }
+
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+
+        public Vector3 lossyScale
+        {
+            get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
+        }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Matrix4x4 local = Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
+                return m_parent == null ? local : m_parent.localToWorldMatrix * local;
+            }
+        }
+
+        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            Vector3 v = m_localRotation * Vector3.Scale(m_localScale, p) + m_localPosition;
+            return m_parent == null ? v : m_parent.TransformPoint(v);
+        }
+
+        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            if (m_parent != null) p = m_parent.InverseTransformPoint(p);
+            Vector3 v = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
+            return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
+        }
+
+        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
+        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
+
+        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+        }
+
+        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+
+        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+
+        public void Rotate(Vector3 eulers, Space relativeTo)
+        {
+            Quaternion q = Quaternion.Euler(eulers);
+            if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
+            else rotation = q * rotation;
+        }
+
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+
+        public void Rotate(Vector3 axis, float angle) { rotation = rotation * Quaternion.AngleAxis(angle, axis); }
+
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 d = worldPosition - position;
+            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+    }
+
+    public enum Space { World = 0, Self = 1 }
+}
