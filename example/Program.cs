@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -40,6 +41,12 @@ public static class Program
         {
             case "frames":
                 return int.Parse(words[1], CultureInfo.InvariantCulture);
+            case "click":
+                GameObject clicked = Find(words[1]);
+                Button button = clicked != null ? clicked.GetComponent<Button>() : null;
+                if (button != null) button.onClick.Invoke();
+                else if (clicked != null) Console.WriteLine("No button at " + words[1]);
+                return 1;
             case "send":
                 GameObject target = Find(words[1]);
                 if (target != null) target.SendMessage(words[2], words.Length > 3 ? Argument(words[3]) : null);

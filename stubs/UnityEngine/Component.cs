@@ -60,7 +60,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [NonSerialized] bool m_enabled = true;
+        [NonSerialized] internal bool m_enabled = true;
         [NonSerialized] internal bool m_enableCalled;
         [NonSerialized] internal bool m_started;
 

@@ -71,7 +71,7 @@ namespace UnityEngine
         {
             bool now = activeInHierarchy;
             if (was == now) return;
-            foreach (GameObject go in Hierarchy().Where(g => g.m_activeSelf).ToList())
+            foreach (GameObject go in ActiveBranch(true).ToList())
             {
                 foreach (Component c in go.Components.ToList())
                 {
@@ -79,6 +79,16 @@ namespace UnityEngine
                     else Engine.Deactivate(c);
                 }
             }
+        }
+
+        /// <summary>This object and the descendants whose activeInHierarchy follows it.</summary>
+        IEnumerable<GameObject> ActiveBranch(bool root)
+        {
+            if (!root && !m_activeSelf) yield break;
+            yield return this;
+            foreach (Transform child in m_transform.Children.ToList())
+                foreach (GameObject go in child.gameObject.ActiveBranch(false))
+                    yield return go;
         }
 
         internal IEnumerable<GameObject> Hierarchy()
@@ -248,6 +258,7 @@ namespace UnityEngine
                 if (c is Transform || c.m_destroyed) continue;
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 cc.Attach(copy);
+                if (c is Behaviour) ((Behaviour)cc).m_enabled = ((Behaviour)c).m_enabled;
                 copy.Components.Add(cc);
                 map[c] = cc;
             }

@@ -23,7 +23,7 @@ namespace UnityEngine
         /// <summary>Public or [SerializeField] fields; a stand-in's own component keeps all of its state.</summary>
         static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }

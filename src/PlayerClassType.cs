@@ -1,0 +1,9 @@
+/// <summary>
+/// The three classes the player can play as.
+/// </summary>
+public enum PlayerClassType
+{
+    Warrior,
+    Ranger,
+    Mage
+}

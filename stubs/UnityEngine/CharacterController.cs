@@ -1,0 +1,63 @@
+// Stand-in for Unity's CharacterController: Move displaces its transform, stands it on a collider under its feet and reports isGrounded.
+namespace UnityEngine
+{
+    /// <summary>A capsule collider. Contacts are not simulated, except that a downward or level Move stands on the top of a
+    /// non-trigger collider under its feet (stepping up at most stepOffset, never falling through a top it was above).</summary>
+    public class CharacterController : Collider
+    {
+        public float height { get; set; } = 2f;
+        public float radius { get; set; } = 0.5f;
+        public Vector3 center { get; set; }
+        public float stepOffset { get; set; } = 0.3f;
+        public float skinWidth { get; set; } = 0.08f;
+        public bool isGrounded { get; private set; }
+        public Vector3 velocity { get; private set; }
+        public CollisionFlags collisionFlags { get; private set; }
+
+        internal override Bounds WorldBounds() { return CapsuleBounds(center, radius, height, 1); }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            if (!enabled || !gameObject.activeInHierarchy)
+            {
+                Debug.LogWarning("CharacterController.Move called on inactive controller");
+                return CollisionFlags.None;
+            }
+            Vector3 start = transform.position;
+            float feetBefore = WorldBounds().min.y;
+            transform.position = start + motion;
+            Bounds after = WorldBounds();
+            float feet = after.min.y;
+            CollisionFlags flags = CollisionFlags.None;
+            bool grounded = false;
+            if (motion.y <= 0f)
+            {
+                // The highest top under the footprint that the feet stand on, passed through, or can step onto.
+                float contact = skinWidth + 0.02f, reach = Mathf.Max(feetBefore + 1e-4f, feet + stepOffset);
+                float? ground = null;
+                foreach (Collider c in Physics.SceneColliders())
+                {
+                    if (c.isTrigger || c.transform.IsChildOf(transform)) continue;
+                    Bounds b = c.bounds;
+                    float top = b.max.y;
+                    if (b.min.x > after.max.x || b.max.x < after.min.x || b.min.z > after.max.z || b.max.z < after.min.z) continue;
+                    if (top < feet - contact || top > reach) continue;
+                    if (ground == null || top > ground.Value) ground = top;
+                }
+                if (ground.HasValue)
+                {
+                    grounded = true;
+                    flags |= CollisionFlags.Below;
+                    if (ground.Value > feet) transform.position += Vector3.up * (ground.Value - feet);
+                }
+            }
+            isGrounded = grounded;
+            collisionFlags = flags;
+            velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+            return flags;
+        }
+    }
+
+    [System.Flags]
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+}
