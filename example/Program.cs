@@ -3,6 +3,7 @@
 // command a line from standard input and running one frame after each.
 using System;
 using System.Globalization;
+using TeamUtility.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -47,6 +48,21 @@ public static class Program
                 if (button != null) button.onClick.Invoke();
                 else if (clicked != null) Console.WriteLine("No button at " + words[1]);
                 return 1;
+            case "button":
+                // Held for one frame, let go after it.
+                InputManager.SetButton(words[1], true);
+                Engine.Step(FrameTime);
+                InputManager.SetButton(words[1], false);
+                return 0;
+            case "hold":
+                InputManager.SetButton(words[1], true);
+                return 1;
+            case "release":
+                InputManager.SetButton(words[1], false);
+                return 1;
+            case "axis":
+                InputManager.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
+                return 1;
             case "send":
                 GameObject target = Find(words[1]);
                 if (target != null) target.SendMessage(words[2], words.Length > 3 ? Argument(words[3]) : null);
@@ -70,6 +86,10 @@ public static class Program
         float f;
         if (int.TryParse(word, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) return i;
         if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) return f;
+        // A physics contact names the other object: its collider is passed, as the physics engine would.
+        GameObject other = GameObject.Find(word);
+        Collider collider = other != null ? other.GetComponent<Collider>() : null;
+        if (collider != null) return collider;
         return word;
     }
 }

@@ -20,6 +20,15 @@ public static class Scenes
         npc.HealthDepleted += c => Debug.Log(c.name + " died");
         npc.gameObject.SetActive(true);
         Debug.Log("Villager ready: level " + npc.Level + ", health " + npc.Health + "/" + npc.Stats.MaxHealth + ", energy " + npc.Energy + "/" + npc.Stats.MaxEnergy);
+
+        PlayerScene.Build();
+        HudScene.Build();
+        CombatScene.Build();
+
+        var checkpoint = Build<Beldavik.Saving.Checkpoint>("Checkpoint");
+        checkpoint.GetComponent<Collider>().isTrigger = true;
+        checkpoint.transform.position = new Vector3(0f, 0f, 10f);
+        checkpoint.gameObject.SetActive(true);
     }
 
     /// <summary>A new inactive object with one component, so that its fields are set before Awake runs.</summary>

@@ -10,6 +10,8 @@ using UnityEngine;
 [ProtoContract]
 [ProtoInclude(10, typeof(ArmorBuff))]
 [ProtoInclude(11, typeof(DamageMultiplierBuff))]
+[ProtoInclude(12, typeof(DoubleGoldBuff))]
+[ProtoInclude(13, typeof(DoubleXPBuff))]
 [ProtoInclude(14, typeof(LifeAndDeathBuff))]
 [ProtoInclude(15, typeof(MagicResistanceBuff))]
 [ProtoInclude(16, typeof(PowerBuff))]

@@ -4,5 +4,8 @@
 public enum Faction
 {
     Neutral,
-    Player
+    Player,
+    // Added for the combat rules (RPGUtils): the side that fights the player. Neutral and Player
+    // alone could make no two characters enemies.
+    Enemy
 }

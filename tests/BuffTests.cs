@@ -64,7 +64,9 @@ public class BuffTests
         Assert.True(buffTypes.Length >= 12);
         foreach (Type type in buffTypes)
         {
-            var buff = (Buff)Activator.CreateInstance(type, new UsableItem(), 30.0f);
+            var buff = (Buff)(type.GetConstructor(new[] { typeof(UsableItem), typeof(float) }) != null
+                ? Activator.CreateInstance(type, new UsableItem(), 30.0f)
+                : Activator.CreateInstance(type, new UsableItem()));
             int value = 3;
             PropertyInfo[] settable = type.GetProperties().Where(p => p.CanWrite && p.DeclaringType != typeof(Buff)).ToArray();
             foreach (PropertyInfo p in settable) p.SetValue(buff, Convert.ChangeType(value++, p.PropertyType));

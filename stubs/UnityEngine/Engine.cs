@@ -19,6 +19,9 @@ namespace UnityEngine
         /// <summary>Raised by Reset, so that every part of the stand-in drops what it holds.</summary>
         internal static event Action Resetting;
 
+        /// <summary>Raised at the very end of Step, so that a stand-in can advance its per-frame state once a frame.</summary>
+        internal static event Action FrameEnded;
+
         /// <summary>Runs one frame of deltaTime seconds.</summary>
         public static void Step(float deltaTime)
         {
@@ -37,6 +40,7 @@ namespace UnityEngine
             ResumeCoroutines(Coroutine.Phase.EndOfFrame);
             RunDestroyQueue();
             Input.EndFrame();
+            if (FrameEnded != null) FrameEnded();
         }
 
         /// <summary>Drops every object, coroutine and registry, and clears time.</summary>

@@ -9,5 +9,6 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
     }
 }

@@ -65,7 +65,16 @@ namespace UnityEngine
 
         static object Copy(object value, Dictionary<Object, Object> map, int depth)
         {
-            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum || value is Delegate) return value;
+            // An event listener on an object of the copied hierarchy is rebound to that object's copy, as Unity
+            // remaps the persistent listeners of a prefab instance.
+            var call = value as Delegate;
+            if (call != null)
+            {
+                Object mappedTarget;
+                return call.Target is Object && call.GetInvocationList().Length == 1 && map.TryGetValue((Object)call.Target, out mappedTarget)
+                    ? Delegate.CreateDelegate(call.GetType(), mappedTarget, call.Method) : value;
+            }
+            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) return value;
             var obj = value as Object;
             if (obj != null) { Object mapped; return map.TryGetValue(obj, out mapped) ? mapped : obj; }
             if (depth > MaxDepth) return value;

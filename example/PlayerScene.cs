@@ -1,0 +1,129 @@
+// Issue 4's part of the Main scene, as the scene file holds it: the player object with its class manager and its three
+// classes (Warrior with sword and shield, Ranger with bow, Mage with staff), built from prefabs, with the camera and
+// gem-shop prefabs, regeneration and fall damage, standing on the ground. The HUD is HudScene's: build it right after
+// this, before the first frame. Each class change, level up, hit and death is logged. A class's motion controller
+// reports a fall (OnPlayerFallStart/OnPlayerFallEnd) when the player drops from a height, and the fall damage follows.
+using System;
+using System.IO;
+using Beldavik.Customization;
+using RAIN.Entities;
+using UnityEngine;
+
+public static class PlayerScene
+{
+    public static PlayerHumanoidController Build()
+    {
+        // The item data the game ships (src/Data/Items.xml, copied beside the program) and the items' models.
+        Resources.Register(ItemDatabase.ResourcePath, new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Items.xml"))));
+        foreach (string item in new[] { "IronSword", "WoodenShield", "HuntingBow", "OakStaff" })
+            Prefab("Items/" + item, go => { });
+
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+        ground.size = new Vector3(200f, 1f, 200f);
+        ground.center = new Vector3(0f, -0.5f, 0f);
+
+        GameObject camera = Prefab("Prefabs/MainCamera", go =>
+        {
+            go.tag = "MainCamera";
+            go.AddComponent<Camera>();
+            var rpgCamera = go.AddComponent<SimpleRpgCamera>();
+            rpgCamera.aimTarget = Child(go, "AimTarget").transform;
+            rpgCamera.aimTarget.localPosition = new Vector3(0f, 0f, 50f);
+            rpgCamera.presets.Add(new SimpleRpgCamera.Preset());
+        });
+        GameObject gemShop = Prefab("Prefabs/GemShop", go => go.AddComponent<GemShop>());
+
+        var root = new GameObject("Player");
+        root.SetActive(false);
+        root.tag = "Player";
+        root.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+        PlayerCharacter character = root.AddComponent<PlayerCharacter>();
+        root.AddComponent<PlayerCombatController>();
+        root.AddComponent<Inventory>();
+        root.AddComponent<SkillManager>();
+        root.AddComponent<FetchQuestTrackingSystem>();
+        root.AddComponent<Beldavik.Saving.PlayerDataCollector>();
+        root.AddComponent<PlayerBreathController>();
+        PlayerClassManager classes = root.AddComponent<PlayerClassManager>();
+
+        Inspector.Set(classes, "m_warrior", Class(PlayerClassType.Warrior, 1, 2, new CharacterStats { MaxHealth = 150, MaxEnergy = 40, HealthRegenRate = 2, EnergyRegenRate = 1, Armor = 10, AttackPower = 3, AttackSpeed = 100, DamageMultiplier = 1f }));
+        Inspector.Set(classes, "m_ranger", Class(PlayerClassType.Ranger, 3, -1, new CharacterStats { MaxHealth = 110, MaxEnergy = 60, HealthRegenRate = 1, EnergyRegenRate = 2, Armor = 5, AttackPower = 2, AttackSpeed = 100, DamageMultiplier = 1f }));
+        Inspector.Set(classes, "m_mage", Class(PlayerClassType.Mage, 5, -1, new CharacterStats { MaxHealth = 90, MaxEnergy = 100, HealthRegenRate = 1, EnergyRegenRate = 3, SpellPower = 4, AttackSpeed = 100, DamageMultiplier = 1f }));
+
+        var look = Child(root, "TargetLookAt");
+        look.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        var player = root.AddComponent<PlayerHumanoidController>();
+        Inspector.Set(player, "m_mainCameraPrefab", camera);
+        Inspector.Set(player, "m_gemShopPrefab", gemShop);
+        Inspector.Set(player, "m_targetLookAt", look.transform);
+        Inspector.Set(player, "m_entityRig", Child(root, "Entity").AddComponent<EntityRig>());
+
+        root.AddComponent<PlayerHealthAndEnergyRegen>();
+        // Safe up to 3 m; each further metre costs a tenth of maximum health.
+        var fall = root.AddComponent<PlayerFallDamageController>();
+        Inspector.Set(fall, "m_damagePerHeight", new AnimationCurve(new Keyframe(0f, 0f, 0f, 0f), new Keyframe(3f, 0f, 0f, 0.1f), new Keyframe(13f, 1f, 0.1f, 0f)));
+
+        classes.ClassChanged += pc => Debug.Log("Class: " + pc.Type + ", health " + pc.Health + "/" + pc.Stats.MaxHealth + ", energy " + pc.Energy + "/" + pc.Stats.MaxEnergy);
+        character.LeveledUp += c => Debug.Log("Level up: " + character.Level);
+        character.DamageTaken += (attacker, amount) => Debug.Log("Player health " + character.Health + " (" + amount + ")");
+        player.Dead += () => Debug.Log("Player died");
+
+        root.SetActive(true);
+        return player;
+    }
+
+    /// <summary>A class with its model prefab (motion controller and weapon sockets), stats and the items it wears.</summary>
+    static PlayerClass Class(PlayerClassType type, int weaponID, int shieldID, CharacterStats stats)
+    {
+        GameObject model = Prefab("Prefabs/" + type, go =>
+        {
+            go.AddComponent<Animator>();
+            var landMotor = go.AddComponent<PlayerLandMotor>();
+            Inspector.Set(landMotor, "m_colliderRadius", 0.4f);
+            Inspector.Set(landMotor, "m_colliderHeight", 2f);
+            Inspector.Set(landMotor, "m_jumpHeight", 1.5f);
+            Inspector.Set(landMotor, "m_gravity", 20f);
+            Inspector.Set(landMotor, "m_terminalVelocity", 30f);
+            go.AddComponent<PlayerSwimmingMotor>();
+            go.AddComponent<PlayerSwimIKController>();
+            var settings = go.AddComponent<AvatarPrefabSettings>();
+            string[] sockets = { "Hip", "Back", "RightHand", "LeftHand" };
+            settings.weaponSockets = new Transform[sockets.Length];
+            for (int i = 0; i < sockets.Length; i++) settings.weaponSockets[i] = Child(go, sockets[i]).transform;
+            settings.mouthSocket = Child(go, "Mouth").transform;
+            var motion = go.AddComponent<PlayerClassMotionController>();
+            Inspector.Set(motion, "m_playerClassType", type);
+            Inspector.Set(motion, "m_groundMask", (LayerMask)1);
+            Inspector.Set(motion, "m_groundCheckDistance", 20f);
+            Inspector.Set(motion, "m_turnSpeedInExploration", 10f);
+        });
+
+        var playerClass = new PlayerClass();
+        Inspector.Set(playerClass, "m_modelPrefab", model);
+        Inspector.Set(playerClass, "m_icon", new Sprite { name = type + "Icon" });
+        Inspector.Set(playerClass, "m_baseStats", stats);
+        Inspector.Set(playerClass, "m_maxHealthPerLevel", 10);
+        Inspector.Set(playerClass, "m_maxEnergyPerLevel", 5);
+        Inspector.Set(playerClass, "m_weaponItemID", weaponID);
+        Inspector.Set(playerClass, "m_shieldItemID", shieldID);
+        return playerClass;
+    }
+
+    /// <summary>A prefab asset registered under its Resources path.</summary>
+    static GameObject Prefab(string path, Action<GameObject> build)
+    {
+        var go = new GameObject(Path.GetFileName(path));
+        go.SetActive(false);
+        build(go);
+        Resources.Register(path, go);
+        go.SetActive(true);
+        return go;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+
+namespace Beldavik.Saving
+{
+    /// <summary>
+    /// The player's part of the save system: collects what a save game or a scene transition keeps of
+    /// the player (the current class, the class manager's data, position and swim state) and puts it
+    /// back when the player has been created. IsFullyLoaded turns true once that is done.
+    /// </summary>
+    public class PlayerDataCollector : MonoBehaviour
+    {
+        private PlayerController m_playerController;
+        private PlayerClassManager m_classManager;
+
+        /// <summary>
+        /// True once the player's saved data has been put back (or there was none).
+        /// </summary>
+        public bool IsFullyLoaded
+        { get; private set; }
+
+        private PlayerController Controller
+        {
+            get
+            {
+                if (m_playerController == null)
+                {
+                    m_playerController = GetComponent<PlayerController>();
+                }
+                return m_playerController;
+            }
+        }
+
+        private PlayerClassManager ClassManager
+        {
+            get
+            {
+                if (m_classManager == null)
+                {
+                    m_classManager = GetComponent<PlayerClassManager>();
+                }
+                return m_classManager;
+            }
+        }
+
+        /// <summary>
+        /// Fills a storage with the player's current state.
+        /// </summary>
+        public void Save(PlayerStorage storage, SavePass savePass)
+        {
+            storage.savePass = savePass;
+            storage.position = transform.position;
+            storage.rotation = transform.rotation;
+
+            if (ClassManager != null)
+            {
+                if (ClassManager.CurrentClass != null)
+                {
+                    storage.startClass = ClassManager.CurrentClass.Type;
+                }
+                storage.playerClassManagerSaveData = ClassManager.GetSaveData();
+            }
+
+            // The swim state is read through the class controller, so it needs a current class.
+            if (Controller != null && ClassManager != null && ClassManager.CurrentClass != null)
+            {
+                storage.swimmingSaveData = Controller.GetSwimmingSaveData();
+            }
+        }
+
+        /// <summary>
+        /// Puts back the player's position and swim state when the storage comes from a save game; the
+        /// class data was already given to the class manager when the player woke up.
+        /// </summary>
+        public void RestoreData(PlayerStorage storage)
+        {
+            if (storage != null && storage.savePass == SavePass.SaveGame)
+            {
+                transform.position = storage.position;
+                transform.rotation = storage.rotation;
+
+                if (storage.swimmingSaveData != null && Controller != null)
+                {
+                    Controller.OnRestoreSwimState(storage.swimmingSaveData);
+                }
+            }
+
+            IsFullyLoaded = true;
+        }
+    }
+}

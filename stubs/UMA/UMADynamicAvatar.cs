@@ -1,0 +1,30 @@
+// Stands for UMA.UMADynamicAvatar of the UMA avatar builder: the avatar component. Initialize gives it its UMAData (on
+// the same object); Show asks for a full build.
+using UnityEngine;
+
+namespace UMA
+{
+    public class UMADynamicAvatar : MonoBehaviour
+    {
+        public UMAData umaData;
+
+        public UMAGeneratorBase umaGenerator;
+
+        public RuntimeAnimatorController animationController;
+
+        public void Initialize()
+        {
+            if (umaData == null)
+            {
+                umaData = GetComponent<UMAData>();
+                if (umaData == null) umaData = gameObject.AddComponent<UMAData>();
+            }
+        }
+
+        public void Show()
+        {
+            Initialize();
+            umaData.Dirty(true, true, true);
+        }
+    }
+}
