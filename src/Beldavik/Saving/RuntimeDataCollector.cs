@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace Beldavik.Saving
 {
     /// <summary>
@@ -8,46 +5,7 @@ namespace Beldavik.Saving
     /// through GameObjectSerializer.DataCollector. They are saved and loaded by their ID like scene
     /// objects; one registered after the collector started gets its state back at once.
     /// </summary>
-    public class RuntimeDataCollector : MonoBehaviour, ISceneDataCollector
+    public class RuntimeDataCollector : DataCollectorBase
     {
-        private readonly List<GameObjectSerializer> m_serializers = new List<GameObjectSerializer>();
-        private bool m_started;
-
-        /// <summary>
-        /// The registered serializers.
-        /// </summary>
-        public IList<GameObjectSerializer> Serializers
-        {
-            get { return m_serializers.AsReadOnly(); }
-        }
-
-        public void Register(GameObjectSerializer serializer)
-        {
-            if (!m_serializers.Contains(serializer))
-            {
-                m_serializers.Add(serializer);
-
-                if (m_started)
-                {
-                    SaveSystem.LoadObjectState(serializer);
-                }
-            }
-        }
-
-        public void Unregister(GameObjectSerializer serializer)
-        {
-            m_serializers.Remove(serializer);
-        }
-
-        private void Start()
-        {
-            // Every object of the scene has woken and registered by now.
-            m_started = true;
-
-            foreach (GameObjectSerializer serializer in m_serializers.ToArray())
-            {
-                SaveSystem.LoadObjectState(serializer);
-            }
-        }
     }
 }
