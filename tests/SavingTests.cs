@@ -54,6 +54,7 @@ public class SavingTests : IDisposable
             SavedObject("crate", collector).transform.position = new Vector3(1f, 0f, 1f);
             var player = new GameObject("player");
             player.tag = "Player";
+            player.AddComponent<PlayerCharacter>();
             player.AddComponent<PlayerDataCollector>();
         });
     }
@@ -189,6 +190,7 @@ public class SavingTests : IDisposable
         Frames(2);
         GameObject.Find("crate").transform.position = new Vector3(7f, 0f, 7f);
         GameObject.Find("player").transform.position = new Vector3(3f, 1f, 2f);
+        GameObject.Find("player").GetComponent<PlayerCharacter>().Level = 4;
         SaveSystem.GlobalState.Set("AutoAim", false);
         SaveSystem.QuickSave();
 
@@ -204,6 +206,7 @@ public class SavingTests : IDisposable
         SaveSystem.RestoreData(player); // as PlayerController does once its classes are ready
         Assert.True(player.IsFullyLoaded);
         Assert.Equal(new Vector3(3f, 1f, 2f), player.transform.position);
+        Assert.Equal(4, player.GetComponent<PlayerCharacter>().Level);
     }
 
     [Fact]

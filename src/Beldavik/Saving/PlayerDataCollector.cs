@@ -4,7 +4,7 @@ namespace Beldavik.Saving
 {
     /// <summary>
     /// The player's part of the save system: collects what a save game or a scene transition keeps of
-    /// the player (the current class, the class manager's data, position and swim state) and puts it
+    /// the player (the current class, the class manager's data, level and experience, position and swim state) and puts it
     /// back when the player has been created. IsFullyLoaded turns true once that is done.
     /// </summary>
     public class PlayerDataCollector : MonoBehaviour
@@ -51,6 +51,13 @@ namespace Beldavik.Saving
             storage.position = transform.position;
             storage.rotation = transform.rotation;
 
+            PlayerCharacter character = GetComponent<PlayerCharacter>();
+            if (character != null)
+            {
+                storage.level = character.Level;
+                storage.experience = character.Experience;
+            }
+
             if (ClassManager != null)
             {
                 if (ClassManager.CurrentClass != null)
@@ -68,11 +75,18 @@ namespace Beldavik.Saving
         }
 
         /// <summary>
-        /// Puts back the player's position and swim state when the storage comes from a save game; the
-        /// class data was already given to the class manager when the player woke up.
+        /// Puts back the player's level and experience, and its position and swim state when the storage
+        /// comes from a save game; the class data was already given to the class manager when the player woke up.
         /// </summary>
         public void RestoreData(PlayerStorage storage)
         {
+            PlayerCharacter character = GetComponent<PlayerCharacter>();
+            if (storage != null && storage.level > 0 && character != null)
+            {
+                character.Level = storage.level;
+                character.Experience = storage.experience;
+            }
+
             if (storage != null && storage.savePass == SavePass.SaveGame)
             {
                 transform.position = storage.position;

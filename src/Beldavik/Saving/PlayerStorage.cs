@@ -7,7 +7,7 @@ namespace Beldavik.Saving
 {
     /// <summary>
     /// What the game keeps of the player: the class to start in, the class manager's data, the look
-    /// of each class, and where the player was and whether it was swimming.
+    /// of each class, the level and experience, and where the player was and whether it was swimming.
     /// </summary>
     [Serializable]
     [ProtoContract]
@@ -23,5 +23,7 @@ namespace Beldavik.Saving
         [ProtoMember(5)] public Vector3 position;
         [ProtoMember(6)] public Quaternion rotation;
         [ProtoMember(7)] public PlayerSwimmingSaveData swimmingSaveData;
+        [ProtoMember(8)] public int level;
+        [ProtoMember(9)] public int experience;
     }
 }
