@@ -24,6 +24,7 @@ public static class Scenes
         PlayerScene.Build();
         HudScene.Build();
         CombatScene.Build();
+        ItemScene.Build();
 
         var checkpoint = Build<Beldavik.Saving.Checkpoint>("Checkpoint");
         checkpoint.GetComponent<Collider>().isTrigger = true;

@@ -155,7 +155,7 @@ namespace UnityEngine
                 if (methods.Length > 0) Debug.LogError("Failed to call function " + name + " of class " + c.GetType().Name);
                 return methods.Length > 0;
             }
-            object[] args = m.GetParameters().Length == 0 ? new object[0] : new[] { value ?? m.GetParameters()[0].DefaultValue };
+            object[] args = m.GetParameters().Length == 0 ? new object[0] : new[] { value ?? (m.GetParameters()[0].HasDefaultValue ? m.GetParameters()[0].DefaultValue : null) };
             Run(c, m, args);
             return true;
         }

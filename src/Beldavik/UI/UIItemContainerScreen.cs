@@ -525,6 +525,8 @@ namespace Beldavik.UI
                     else
                     {
                         m_inventory.ChangeUsableItemStackSize(retQuantity, p, i);
+                        ClearAllSlots();
+                        ShowNextItems();
                         return;
                     }
                 }
@@ -546,6 +548,8 @@ namespace Beldavik.UI
                     }
                     else
                     {
+                        ClearAllSlots();
+                        ShowNextItems();
                         return;
                     }
                 }

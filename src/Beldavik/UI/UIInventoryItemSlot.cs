@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Beldavik.UI
+{
+    /// <summary>
+    /// A slot of the inventory's item grid that can be dragged onto a drop slot. ContentID is the
+    /// ID of the item it shows, -1 while it is empty.
+    /// </summary>
+    public class UIInventoryItemSlot : MonoBehaviour
+    {
+        private int m_contentID = -1;
+
+        public int ContentID
+        {
+            get { return m_contentID; }
+            set { m_contentID = value; }
+        }
+    }
+}
