@@ -24,6 +24,7 @@ public static class Scenes
         PlayerScene.Build();
         HudScene.Build();
         CombatScene.Build();
+        DialogueScene.Build();
         ItemScene.Build();
 
         var checkpoint = Build<Beldavik.Saving.Checkpoint>("Checkpoint");

@@ -65,7 +65,8 @@ namespace Beldavik.UI
                 m_entries[questTitle] = entry;
             }
 
-            Text text = entry.GetComponentInChildren<Text>();
+            // Inactive objects included: the HUD is hidden during a dialogue, while quest scripts still update it.
+            Text text = entry.GetComponentInChildren<Text>(true);
             text.text = string.Format("{0}\n{1}", questTitle, QuestLog.GetQuestDescription(questTitle));
         }
     }
