@@ -26,6 +26,7 @@ public static class Scenes
         CombatScene.Build();
         DialogueScene.Build();
         ItemScene.Build();
+        MapScene.Build();
 
         var checkpoint = Build<Beldavik.Saving.Checkpoint>("Checkpoint");
         checkpoint.GetComponent<Collider>().isTrigger = true;

@@ -277,6 +277,7 @@ namespace Beldavik.UI
                 {
                     // Save actors data 
                     SaveSystem.PreserveData();
+                    Close();
                 };
             }
         }
