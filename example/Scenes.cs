@@ -24,6 +24,7 @@ public static class Scenes
         PlayerScene.Build();
         HudScene.Build();
         CombatScene.Build();
+        AIScene.Build();
         DialogueScene.Build();
         ItemScene.Build();
         MapScene.Build();

@@ -114,7 +114,7 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
     public override void OnHit(Character attacker)
     {
         if (!IsDead && (RPGUtils.AreCharactersEnemies(attacker, m_character) || RPGUtils.AreCharactersNeutral(attacker, m_character))) {
-            if (!IsInCombat) {
+            if (IsInCombat) {
                 OnRegisterOpponent(attacker);
                 
                 if (!IsActiveTarget && m_combatController.CurrentTarget != attacker) {
