@@ -5,11 +5,12 @@ using UnityEngine.SceneManagement;
 
 public static class Scenes
 {
-    public const string First = "Main";
+    public const string First = CustomizationScene.Name;
 
     public static void Register()
     {
-        SceneManager.Register(First, BuildMain);
+        SceneManager.Register(CustomizationScene.Name, CustomizationScene.Build);
+        SceneManager.Register("Main", BuildMain);
     }
 
     static void BuildMain()

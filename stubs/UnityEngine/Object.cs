@@ -25,12 +25,7 @@ namespace UnityEngine
 
         public override int GetHashCode() { return m_instanceId; }
 
-        public override bool Equals(object other)
-        {
-            Object o = other as Object;
-            if (o == null && other != null) return false;
-            return this == o;
-        }
+        public override bool Equals(object other) { return ReferenceEquals(this, other); }
 
         internal static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
 

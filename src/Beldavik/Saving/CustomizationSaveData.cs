@@ -1,4 +1,5 @@
 using System;
+using Beldavik.Customization;
 using ProtoBuf;
 using UnityEngine;
 
@@ -6,7 +7,7 @@ namespace Beldavik.Saving
 {
     /// <summary>
     /// The look of one player class as chosen at character creation: the Resources paths of its
-    /// overlays and slots, their colours and the body and face proportions.
+    /// overlays and slots, their colours, the body and face proportions and the gender.
     /// </summary>
     [Serializable]
     [ProtoContract]
@@ -39,5 +40,6 @@ namespace Beldavik.Saving
         [ProtoMember(23)] public float jawSize;
         [ProtoMember(24)] public float mouthSize;
         [ProtoMember(25)] public float height;
+        [ProtoMember(26)] public PlayerGender gender;
     }
 }

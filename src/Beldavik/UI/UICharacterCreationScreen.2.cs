@@ -763,8 +763,7 @@ namespace Beldavik.UI
 			customizationSaveData.eyebrowsColor = eyebrowsColorOverlay;
 			customizationSaveData.bodyTone = customizationSet.GetBodyTone (parameters.bodyTone, Color.white);
 			customizationSaveData.hairColor = customizationSet.GetHairColor (parameters.hairColor, Color.black);
-			// The beard color index is looked up in the hair color palette.
-			customizationSaveData.beardColor = customizationSet.GetHairColor (parameters.beardColor, Color.black);
+			customizationSaveData.beardColor = customizationSet.GetBeardColor (parameters.beardColor, Color.black);
 
 			// When there is no hair entry, the hair fields are left at their defaults; the beard
 			// below works the same way.
