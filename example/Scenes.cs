@@ -25,6 +25,7 @@ public static class Scenes
         PlayerScene.Build();
         HudScene.Build();
         CombatScene.Build();
+        WaterScene.Build();
         AIScene.Build();
         DialogueScene.Build();
         ItemScene.Build();

@@ -804,7 +804,7 @@ public abstract class PlayerMotionController : MonoBehaviour
     {
         m_state = state;
 
-        if (state == PlayerState.Swimming || state == PlayerState.Diving)
+        if (state == PlayerState.Swimming)
         {
             ChangeToSwimMotor();
             m_swimMotor.EnableDepthCorrection();

@@ -38,7 +38,7 @@ public class ControllerTests
 
     /// <summary>Plays the animator's part after the frame's Update, as Unity fires animation events: sends the queued
     /// events to the model.</summary>
-    class Clip : MonoBehaviour
+    internal class Clip : MonoBehaviour
     {
         public readonly Queue<KeyValuePair<GameObject, string>> Events = new Queue<KeyValuePair<GameObject, string>>();
 
@@ -53,7 +53,7 @@ public class ControllerTests
     }
 
     /// <summary>What a built player is made of.</summary>
-    class Rig
+    internal class Rig
     {
         public PlayerHumanoidController Player;
         public PlayerClassManager Classes;
@@ -69,10 +69,10 @@ public class ControllerTests
         public void Event(string name) { Clip.Events.Enqueue(new KeyValuePair<GameObject, string>(Model, name)); }
     }
 
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
+    internal static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
 
     /// <summary>Holds a button for one frame.</summary>
-    static void Press(string button)
+    internal static void Press(string button)
     {
         InputManager.SetButton(button, true);
         Engine.Step(Dt);
@@ -116,7 +116,7 @@ public class ControllerTests
     /// Warrior holds a sword, with a bow to swap to; each class has one sword skill), set up before Awake as a scene load does; then frames run until it
     /// is initialised.
     /// </summary>
-    static Rig Build(PlayerClassType startClass = PlayerClassType.Warrior, bool initialise = true)
+    internal static Rig Build(PlayerClassType startClass = PlayerClassType.Warrior, bool initialise = true)
     {
         var rig = new Rig();
 
