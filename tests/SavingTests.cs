@@ -55,6 +55,7 @@ public class SavingTests : IDisposable
             var player = new GameObject("player");
             player.tag = "Player";
             player.AddComponent<PlayerCharacter>();
+            player.AddComponent<Inventory>();
             player.AddComponent<PlayerDataCollector>();
         });
     }
@@ -191,6 +192,9 @@ public class SavingTests : IDisposable
         GameObject.Find("crate").transform.position = new Vector3(7f, 0f, 7f);
         GameObject.Find("player").transform.position = new Vector3(3f, 1f, 2f);
         GameObject.Find("player").GetComponent<PlayerCharacter>().Level = 4;
+        var inventory = GameObject.Find("player").GetComponent<Inventory>();
+        inventory.Gold = 40;
+        inventory.EquipableItemPages[0][1] = new ItemStack { id = 2, itemType = ItemType.Equipable, stackSize = 1 };
         SaveSystem.GlobalState.Set("AutoAim", false);
         SaveSystem.QuickSave();
 
@@ -207,6 +211,8 @@ public class SavingTests : IDisposable
         Assert.True(player.IsFullyLoaded);
         Assert.Equal(new Vector3(3f, 1f, 2f), player.transform.position);
         Assert.Equal(4, player.GetComponent<PlayerCharacter>().Level);
+        Assert.Equal(40, player.GetComponent<Inventory>().Gold);
+        Assert.Equal(2, player.GetComponent<Inventory>().GetSlotID(ItemType.Equipable, 0, 1));
     }
 
     [Fact]

@@ -1,11 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Beldavik.Saving
 {
     /// <summary>
-    /// The player's part of the save system: collects what a save game or a scene transition keeps of
-    /// the player (the current class, the class manager's data, level and experience, position and swim state) and puts it
-    /// back when the player has been created. IsFullyLoaded turns true once that is done.
+    /// The player's part of the save system: collects what a save game or a scene transition keeps of the
+    /// player (the current class, the class manager's data, level and experience, the inventory, position and
+    /// swim state) and puts it back when the player has been created. IsFullyLoaded turns true once that is
+    /// done.
     /// </summary>
     public class PlayerDataCollector : MonoBehaviour
     {
@@ -58,6 +61,14 @@ namespace Beldavik.Saving
                 storage.experience = character.Experience;
             }
 
+            Inventory inventory = GetComponent<Inventory>();
+            if (inventory != null)
+            {
+                storage.gold = inventory.Gold;
+                storage.usableItems = inventory.UsableItemPages.SelectMany(page => page).ToList();
+                storage.equipableItems = inventory.EquipableItemPages.SelectMany(page => page).ToList();
+            }
+
             if (ClassManager != null)
             {
                 if (ClassManager.CurrentClass != null)
@@ -75,8 +86,9 @@ namespace Beldavik.Saving
         }
 
         /// <summary>
-        /// Puts back the player's level and experience, and its position and swim state when the storage
-        /// comes from a save game; the class data was already given to the class manager when the player woke up.
+        /// Puts back the player's level, experience and inventory, and its position and swim state when the
+        /// storage comes from a save game; the class data was already given to the class manager when the
+        /// player woke up.
         /// </summary>
         public void RestoreData(PlayerStorage storage)
         {
@@ -85,6 +97,14 @@ namespace Beldavik.Saving
             {
                 character.Level = storage.level;
                 character.Experience = storage.experience;
+            }
+
+            Inventory inventory = GetComponent<Inventory>();
+            if (storage != null && inventory != null)
+            {
+                inventory.Gold = storage.gold;
+                Fill(inventory.UsableItemPages, storage.usableItems);
+                Fill(inventory.EquipableItemPages, storage.equipableItems);
             }
 
             if (storage != null && storage.savePass == SavePass.SaveGame)
@@ -99,6 +119,21 @@ namespace Beldavik.Saving
             }
 
             IsFullyLoaded = true;
+        }
+
+        /// <summary>
+        /// Puts saved slots back into the pages in order; pages beyond the saved slots stay as they are.
+        /// </summary>
+        private static void Fill(List<ItemStack[]> pages, List<ItemStack> slots)
+        {
+            int n = 0;
+            foreach (ItemStack[] page in pages)
+            {
+                for (int i = 0; i < page.Length && slots != null && n < slots.Count; i++, n++)
+                {
+                    page[i] = slots[n];
+                }
+            }
         }
     }
 }

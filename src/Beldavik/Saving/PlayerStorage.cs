@@ -7,7 +7,7 @@ namespace Beldavik.Saving
 {
     /// <summary>
     /// What the game keeps of the player: the class to start in, the class manager's data, the look
-    /// of each class, the level and experience, and where the player was and whether it was swimming.
+    /// of each class, the level and experience, the inventory's gold and slots in page order, and where the player was and whether it was swimming.
     /// </summary>
     [Serializable]
     [ProtoContract]
@@ -25,5 +25,8 @@ namespace Beldavik.Saving
         [ProtoMember(7)] public PlayerSwimmingSaveData swimmingSaveData;
         [ProtoMember(8)] public int level;
         [ProtoMember(9)] public int experience;
+        [ProtoMember(10)] public int gold;
+        [ProtoMember(11)] public List<ItemStack> usableItems = new List<ItemStack>();
+        [ProtoMember(12)] public List<ItemStack> equipableItems = new List<ItemStack>();
     }
 }
