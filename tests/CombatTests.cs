@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Beldavik.Customization;
 using Beldavik.Saving;
 using Beldavik.Tests;
 using DarkTonic.MasterAudio;
@@ -456,6 +457,49 @@ public partial class CombatTests
         Assert.Equal(1, harvests);
         Assert.False(prompt.activeSelf);
         Assert.False(plant.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void BowDummyEquipsItsBowAndQuiverAndFiresAnArrowOnItsAnimationEvents()
+    {
+        Transform Child(string name, GameObject parent, float x)
+        { var t = new GameObject(name).transform; t.SetParent(parent.transform, false); t.localPosition = new Vector3(x, 1, 0); return t; }
+        Resources.Register(ItemDatabase.ResourcePath, new TextAsset(System.IO.File.ReadAllText(AppContext.BaseDirectory + "/Data/Items.xml")));
+        var bow = new GameObject("bow").AddComponent<BowIK>();
+        Inspector.Set(bow, "m_stringBone", Child("string", bow.gameObject, 0));
+        Resources.Register("Items/HuntingBow", bow.gameObject);
+        var quiver = Part<CombatProjectile>("Arrow", null);
+        Inspector.Set(quiver, "m_projectileTemplate", Part<PooledProjectile>("arrow", null, typeof(SphereCollider), typeof(ProjectileController)).gameObject);
+        Resources.Register("Projectiles/Arrow", quiver.gameObject);
+        var recipe = ScriptableObject.CreateInstance<AvatarRecipe>();
+        var model = recipe.prefab = new GameObject("model", typeof(Animator));
+        model.AddComponent<AvatarPrefabSettings>().weaponSockets = new[] { Child("LeftHand", model, 0), Child("RightHand", model, 1) };
+        recipe.avatarTemplate = ScriptableObject.CreateInstance<AvatarTemplate>();
+        recipe.avatarTemplate.skin = ScriptableObject.CreateInstance<AvatarSlot>();
+        new GameObject("context").AddComponent<AvatarGeneratorContext>();
+        var archer = Fighter("archer", Faction.Enemy, Stats(100, 15)).gameObject;
+        archer.SetActive(false);
+        Inspector.Set(archer.AddComponent<RuntimeAvatarGenerator>(), "m_recipe", recipe);
+        Inspector.Set(archer.AddComponent<BowIKDummy>(), "m_weaponItemID", 3);
+        Inspector.Set(archer.GetComponent<BowIKDummy>(), "m_quiverItemID", 4);
+        archer.SetActive(true);
+        Engine.Step(0.1f);
+        Engine.Step(0.1f);
+
+        var sockets = archer.GetComponentInChildren<AvatarPrefabSettings>().weaponSockets;
+        BowIK worn = archer.GetComponentInChildren<BowIK>();
+        Assert.Same(sockets[0], worn.transform.parent);
+        archer.SendMessage("OnInstantiateProjectile");
+        archer.SendMessage("OnDrawBowStringBegin");
+        Assert.NotNull(sockets[1].GetComponentInChildren<PooledProjectile>());
+        Engine.Step(0.1f);
+        Assert.True(archer.GetComponentInChildren<Animator>().GetBool("HasArrowInHand"));
+        Assert.Equal(sockets[1].position, worn.transform.Find("string").position);
+
+        archer.SendMessage("OnFireProjectile");
+        for (int i = 0; i < 3; i++) Engine.Step(0.1f);
+        Assert.Null(sockets[1].GetComponentInChildren<PooledProjectile>());
+        Assert.False(archer.GetComponentInChildren<Animator>().GetBool("HasArrowInHand"));
     }
 
     // ---- Damage rules ----
