@@ -24,6 +24,7 @@ public static class Scenes
 
         PlayerScene.Build();
         HudScene.Build();
+        CloudScene.Build();
         CombatScene.Build();
         WaterScene.Build();
         AIScene.Build();

@@ -41,7 +41,7 @@ public class HudTests
     }
 
     /// <summary>A new UI object (with a RectTransform) under the parent, holding one component.</summary>
-    static T Ui<T>(string name, Component parent, bool active = true) where T : Component
+    internal static T Ui<T>(string name, Component parent, bool active = true) where T : Component
     {
         var go = new GameObject(name, typeof(RectTransform));
         if (parent != null) go.transform.SetParent(parent.transform, false);

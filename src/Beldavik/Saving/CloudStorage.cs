@@ -1,11 +1,12 @@
+using Beldavik;
 using UnityEngine;
 
 namespace Beldavik.Saving
 {
     /// <summary>
     /// The save game that is kept in step with the cloud: the auto save of the current profile.
-    /// Save writes it from the current game state; the cloud save menu matches cloud copies with it
-    /// by SaveID.
+    /// Save writes it from the current game state and uploads it; the cloud save menu matches cloud
+    /// copies with it by SaveID.
     /// </summary>
     public class CloudStorage
     {
@@ -22,13 +23,14 @@ namespace Beldavik.Saving
         }
 
         /// <summary>
-        /// True while the synced save game is being written.
+        /// True while the synced save game is being written or uploaded.
         /// </summary>
         public bool IsSyncing
         { get; private set; }
 
         /// <summary>
-        /// Writes the current game state into the synced save game.
+        /// Writes the current game state into the synced save game and, while signed in, uploads it
+        /// with its screenshot to the cloud.
         /// </summary>
         public void Save()
         {
@@ -46,6 +48,29 @@ namespace Beldavik.Saving
             finally
             {
                 IsSyncing = false;
+            }
+
+            SaveGame saveGame = SaveSystem.FindSaveGame(SaveGameType.AutoSave);
+            byte[] data;
+            byte[] screenshot;
+            if (saveGame != null && GooglePlayService.IsConnected
+                && SaveSystemUtils.ReadSaveFileBytes(saveGame, out data, out screenshot))
+            {
+                var cloudSave = new CloudSaveGame
+                {
+                    UniqueID = saveGame.UniqueID,
+                    Type = saveGame.Type,
+                    Title = saveGame.Title,
+                    Timestamp = saveGame.Timestamp,
+                    Version = saveGame.Version,
+                    Screenshot = screenshot
+                };
+                IsSyncing = true;
+                AsyncTask<bool> upload = GooglePlayService.CloudSave.SaveGameManager.AddSaveGame(cloudSave, data);
+                if (upload.IsRunning)
+                    upload.Finished += task => IsSyncing = false;
+                else
+                    IsSyncing = false;
             }
         }
     }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Beldavik.Saving
 {
     /// <summary>
@@ -6,5 +8,7 @@ namespace Beldavik.Saving
     public interface ISaveGame
     {
         string UniqueID { get; }
+        string Title { get; }
+        DateTime Timestamp { get; }
     }
 }
