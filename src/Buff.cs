@@ -50,8 +50,6 @@ public abstract class Buff
 
     public Sprite Icon { get { return m_icon; } }
 
-    public float Duration { get { return m_duration; } }
-
     public bool HideInUI
     {
         get { return m_hideInUI; }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Beldavik.Customization;
-using UMA;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -137,7 +137,8 @@ public class PlayerClassManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes back what GetSaveData gave; call before InitializeClasses.
+    /// Takes back what GetSaveData gave; call before InitializeClasses, or calculate the classes' stats
+    /// again after it.
     /// </summary>
     public void Load(PlayerClassManagerSaveData data)
     {

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One rank of a skill: what it costs, how long until it can be used again, and the timed power
 /// buff it gives its user (nothing when every value is zero).

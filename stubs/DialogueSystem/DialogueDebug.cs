@@ -6,7 +6,7 @@ namespace PixelCrushers.DialogueSystem
 {
     public static class DialogueDebug
     {
-        public enum DebugLevel { None, Error, Warning, Info }
+        public enum DebugLevel { Error, Warning, Info }
 
         public const string Prefix = "Dialogue System";
 

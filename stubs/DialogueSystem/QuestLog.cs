@@ -1,5 +1,5 @@
 // Stand-in for the Dialogue System's QuestLog: quests live in the Lua Quest[] table (DialogueLua), with their state
-// in the "State" field ("unassigned", "active", "success", "failure", "abandoned") and their text in "Description".
+// in the "State" field ("unassigned", "active", "success") and their text in "Description".
 using System;
 using System.Collections.Generic;
 

@@ -5,8 +5,6 @@ namespace PixelCrushers.DialogueSystem
     {
         Unassigned,
         Active,
-        Success,
-        Failure,
-        Abandoned
+        Success
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Dialogue System's SequenceTrigger: a component of the scene that plays its sequence
-// (DialogueManager.PlaySequence) when its trigger event happens: OnUse (sent by the game or a usable), or a collider
-// entering or leaving its trigger collider, as the physics engine reports it.
+// (DialogueManager.PlaySequence) when its trigger event happens: a collider entering or leaving its trigger collider,
+// as the physics engine reports it. Nothing here sends OnUse, the default event.
 using UnityEngine;
 
 namespace PixelCrushers.DialogueSystem
@@ -13,11 +13,6 @@ namespace PixelCrushers.DialogueSystem
 
         [Multiline]
         public string sequence = string.Empty;
-
-        public void OnUse()
-        {
-            if (trigger == DialogueTriggerEvent.OnUse) DialogueManager.PlaySequence(sequence);
-        }
 
         void OnTriggerEnter(Collider other)
         {

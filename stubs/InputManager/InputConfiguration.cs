@@ -21,7 +21,7 @@ namespace TeamUtility.IO
             AxisConfiguration axis;
             if (!m_axes.TryGetValue(axisName, out axis) && create)
             {
-                axis = new AxisConfiguration(axisName);
+                axis = new AxisConfiguration();
                 m_axes.Add(axisName, axis);
             }
             return axis;

@@ -1,6 +1,6 @@
 // Stands for the TeamUtility InputManager asset (TeamUtility.IO.InputManager): a working replacement. It holds named
 // input configurations of buttons and axes; the game reads the current configuration with GetButton, GetButtonDown,
-// GetButtonUp, GetAxis and GetAxisRaw, and writes any configuration with SetRemoteButtonValue and SetRemoteAxisValue.
+// GetAxis and GetAxisRaw, and writes any configuration with SetRemoteButtonValue and SetRemoteAxisValue.
 // Everything written reaches the readers at the start of the next frame and holds for that whole frame, as Unity's
 // input does: a press reads as down for exactly one frame. The host's part (stand-in only) presses keys and moves
 // sticks of the current configuration with SetButton and SetAxis.
@@ -58,12 +58,6 @@ namespace TeamUtility.IO
         {
             AxisConfiguration axis = Read(name);
             return axis != null && axis.Down;
-        }
-
-        public static bool GetButtonUp(string name)
-        {
-            AxisConfiguration axis = Read(name);
-            return axis != null && axis.Up;
         }
 
         public static float GetAxis(string name)

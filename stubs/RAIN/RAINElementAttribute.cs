@@ -6,11 +6,6 @@ namespace RAIN.Serialization
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class RAINElementAttribute : Attribute
     {
-        public RAINElementAttribute(string elementName)
-        {
-            ElementName = elementName;
-        }
-
-        public string ElementName { get; private set; }
+        public RAINElementAttribute(string elementName) { }
     }
 }

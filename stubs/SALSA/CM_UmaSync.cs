@@ -1,6 +1,5 @@
 // Stands for CrazyMinnow.SALSA.UMA.CM_UmaSync of the SALSA lip-sync asset: it ties SALSA to a UMA avatar. When told
 // the avatar was built it links the Salsa3D on its object (the real one also maps the mouth blend shapes).
-using CrazyMinnow.SALSA;
 using UnityEngine;
 
 namespace CrazyMinnow.SALSA.UMA

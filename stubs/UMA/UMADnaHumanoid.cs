@@ -51,9 +51,9 @@ namespace UMA
         public float eyeSize = 0.5f;
         public float breastSize = 0.5f;
 
-        public override int Count { get { return 46; } }
+        public int Count { get { return 46; } }
 
-        public override float GetValue(int index)
+        public float GetValue(int index)
         {
             switch (index)
             {
@@ -107,7 +107,7 @@ namespace UMA
             }
         }
 
-        public override void SetValue(int index, float value)
+        public void SetValue(int index, float value)
         {
             switch (index)
             {

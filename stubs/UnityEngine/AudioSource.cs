@@ -12,7 +12,7 @@ namespace UnityEngine
         public float pitch { get { return m_pitch; } set { m_pitch = Mathf.Clamp(value, -3f, 3f); } }
         public bool loop { get; set; }
 
-        /// <summary>True after Play with a clip, until Stop or Pause, and only while the source is enabled on an active object.</summary>
+        /// <summary>True after Play with a clip, until Stop, and only while the source is enabled on an active object.</summary>
         public bool isPlaying { get { return m_playing && isActiveAndEnabled; } }
 
         public void Play()
@@ -21,7 +21,6 @@ namespace UnityEngine
             m_playing = clip != null;
         }
 
-        public void Pause() { m_playing = false; }
         public void Stop() { m_playing = false; }
     }
 }

@@ -6,10 +6,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public int cullingMask { get; set; } = -1;
         public float aspect { get { return Screen.width / (float)Screen.height; } }
 
         /// <summary>The first enabled Camera on an active object tagged "MainCamera".</summary>
@@ -37,11 +34,6 @@ namespace UnityEngine
         {
             Transform t = transform;
             float x = 2f * position.x - 1f, y = 2f * position.y - 1f;
-            if (orthographic)
-            {
-                var offset = new Vector3(x * orthographicSize * aspect, y * orthographicSize, nearClipPlane);
-                return new Ray(t.position + t.rotation * offset, t.rotation * Vector3.forward);
-            }
             float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             var direction = new Vector3(x * tan * aspect, y * tan, 1f);
             return new Ray(t.position + t.rotation * (direction * nearClipPlane), t.rotation * direction);

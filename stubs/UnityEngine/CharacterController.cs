@@ -11,10 +11,20 @@ namespace UnityEngine
         public float stepOffset { get; set; } = 0.3f;
         public float skinWidth { get; set; } = 0.08f;
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
 
-        internal override Bounds WorldBounds() { return CapsuleBounds(center, radius, height, 1); }
+        /// <summary>The world box of the capsule along the local y axis, scaled as Unity scales capsules.</summary>
+        internal override Bounds WorldBounds()
+        {
+            Transform t = transform;
+            Vector3 s = t.lossyScale;
+            float r = Mathf.Abs(radius) * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
+            float half = Mathf.Max(0f, Mathf.Abs(height) * Mathf.Abs(s.y) * 0.5f - r);
+            Vector3 axis = t.rotation * Vector3.up;
+            Vector3 c = t.TransformPoint(center);
+            var b = new Bounds(c + axis * half, Vector3.one * (2f * r));
+            b.Encapsulate(new Bounds(c - axis * half, Vector3.one * (2f * r)));
+            return b;
+        }
 
         public CollisionFlags Move(Vector3 motion)
         {
@@ -52,12 +62,10 @@ namespace UnityEngine
                 }
             }
             isGrounded = grounded;
-            collisionFlags = flags;
-            velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
             return flags;
         }
     }
 
     [System.Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 }

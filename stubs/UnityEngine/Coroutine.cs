@@ -9,19 +9,15 @@ namespace UnityEngine
         internal enum Phase { FixedUpdate, Update, EndOfFrame }
 
         internal readonly MonoBehaviour Owner;
-        internal readonly IEnumerator Routine;
-        internal readonly string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal bool Done;
         object m_waitFor;
         int m_frame;
         float m_until;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;
-            Routine = routine;
-            MethodName = methodName;
             Stack.Push(routine);
         }
 
@@ -91,10 +87,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event System.Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; progress = 1f; if (completed != null) completed(this); }
+        internal void Complete() { isDone = true; if (completed != null) completed(this); }
     }
 }

@@ -39,7 +39,6 @@ namespace UnityEngine
             ForEachStarted("LateUpdate");
             ResumeCoroutines(Coroutine.Phase.EndOfFrame);
             RunDestroyQueue();
-            Input.EndFrame();
             if (FrameEnded != null) FrameEnded();
         }
 
@@ -112,7 +111,7 @@ namespace UnityEngine
 
         internal static void StopAll(Component c)
         {
-            StopCoroutines(c as MonoBehaviour, co => true);
+            StopCoroutines(c as MonoBehaviour);
         }
 
         // ---- messages ----
@@ -160,42 +159,34 @@ namespace UnityEngine
             return true;
         }
 
-        internal static object Invoke(Component c, string name, object value)
-        {
-            MethodInfo m = FindMessage(c.GetType(), name).FirstOrDefault(x => x.GetParameters().Length == (value == null ? 0 : 1));
-            if (m == null) { Debug.LogError("Coroutine '" + name + "' couldn't be started!"); return null; }
-            try { return m.Invoke(c, value == null ? new object[0] : new[] { value }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-        }
-
         static void Run(Component c, MethodInfo m, object[] args)
         {
             object result;
             try { result = m.Invoke(c, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
             var routine = result as IEnumerator;
-            if (routine != null && c is MonoBehaviour) StartCoroutine((MonoBehaviour)c, routine, m.Name);
+            if (routine != null && c is MonoBehaviour) StartCoroutine((MonoBehaviour)c, routine);
         }
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine(owner, routine, methodName);
+            var co = new Coroutine(owner, routine);
             s_coroutines.Add(co);
             Advance(co);
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             if (owner == null) return;
-            foreach (Coroutine co in s_coroutines.Where(x => (object)x.Owner == owner && which(x)).ToList()) Finish(co);
+            foreach (Coroutine co in s_coroutines.Where(x => (object)x.Owner == owner).ToList()) Finish(co);
         }
 
         static void Finish(Coroutine co)
@@ -253,11 +244,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour owner, string method)
         {
             s_invokes.RemoveAll(e => (object)e.Owner == owner && (method == null || e.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_invokes.Any(e => (object)e.Owner == owner && (method == null || e.Method == method));
         }
 
         static void RunInvokes()

@@ -14,8 +14,6 @@ namespace UnityEngine
         bool m_activeSelf = true;
         Transform m_transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -42,7 +40,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return m_activeSelf; } }
 
         public bool activeInHierarchy
@@ -55,8 +52,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)
         {
@@ -119,8 +114,7 @@ namespace UnityEngine
             SerializedFields.ApplyDefaults(c);
             Components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (activeInHierarchy) Engine.Activate(c);
             return c;
         }
@@ -129,13 +123,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return Components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c)); }
 
-        public Component GetComponent(string type) { return Components.FirstOrDefault(c => !c.m_destroyed && c.GetType().Name == type); }
-
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
-
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public Component[] GetComponents(Type type) { return Components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray(); }
 
@@ -143,17 +131,11 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
         public Component GetComponentInChildren(Type type, bool includeInactive) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
@@ -163,8 +145,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
         public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, false).FirstOrDefault(); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
 
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
         {
@@ -185,8 +165,6 @@ namespace UnityEngine
             Deliver(new[] { this }, methodName, value, options);
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
@@ -194,11 +172,7 @@ namespace UnityEngine
             Deliver(Hierarchy().ToList(), methodName, parameter, options);
         }
 
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             var targets = new List<GameObject>();
             for (Transform t = m_transform; t != null; t = t.parent) targets.Add(t.gameObject);
@@ -236,8 +210,6 @@ namespace UnityEngine
             }
             return Engine.SceneObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 

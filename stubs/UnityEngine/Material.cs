@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public bool HasProperty(string propertyName) { return Find(propertyName) != null; }
         public float GetFloat(string propertyName) { return Get<float>(propertyName); }

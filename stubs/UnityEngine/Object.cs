@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() { return m_instanceId; }
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -43,14 +41,7 @@ namespace UnityEngine
         // ---- Instantiate ----
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null, false); }
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Clone(original, parent, null, null, instantiateInWorldSpace); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation, true); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation, true); }
-        public static Object Instantiate(Object original) { return Clone(original, null, null, null, false); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null, null, false); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, position, rotation, true); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, position, rotation, true); }
 
         static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
         {
@@ -129,6 +120,4 @@ namespace UnityEngine
             return found.ToArray();
         }
     }
-
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
         [System.NonSerialized] bool m_playing;
 
         public bool isPlaying { get { return m_playing; } }
-        public bool isStopped { get { return !m_playing; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren) { SetPlaying(true, withChildren); }

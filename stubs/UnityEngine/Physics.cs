@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
@@ -46,20 +45,9 @@ namespace UnityEngine
                 float distance;
                 if (b.Contains(ray.origin) || !b.IntersectRay(ray, out distance) || distance > maxDistance) continue;
                 Vector3 point = ray.GetPoint(distance);
-                hits.Add(new RaycastHit(c, point, FaceNormal(b, point), distance));
+                hits.Add(new RaycastHit(c, point, distance));
             }
             return hits.OrderBy(h => h.distance).ToList();
-        }
-
-        /// <summary>The outward normal of the box face nearest to a point on its surface.</summary>
-        static Vector3 FaceNormal(Bounds b, Vector3 p)
-        {
-            Vector3 lo = b.min, hi = b.max;
-            float[] gaps = { p.x - lo.x, hi.x - p.x, p.y - lo.y, hi.y - p.y, p.z - lo.z, hi.z - p.z };
-            Vector3[] normals = { Vector3.left, Vector3.right, Vector3.down, Vector3.up, Vector3.back, Vector3.forward };
-            int best = 0;
-            for (int i = 1; i < 6; i++) if (Mathf.Abs(gaps[i]) < Mathf.Abs(gaps[best])) best = i;
-            return normals[best];
         }
     }
 }

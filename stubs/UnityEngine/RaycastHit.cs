@@ -1,25 +1,21 @@
-// Stand-in for Unity's RaycastHit: what a Physics query found (point, normal, distance, collider).
+// Stand-in for Unity's RaycastHit: what a Physics query found (point, distance, collider).
 namespace UnityEngine
 {
     public struct RaycastHit
     {
         Vector3 m_Point;
-        Vector3 m_Normal;
         float m_Distance;
         Collider m_Collider;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider, Vector3 point, float distance)
         {
             m_Collider = collider;
             m_Point = point;
-            m_Normal = normal;
             m_Distance = distance;
         }
 
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
+        public Vector3 point { get { return m_Point; } }
+        public float distance { get { return m_Distance; } }
         public Collider collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's Renderer: keeps its enabled state and materials; nothing renders.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -23,12 +22,6 @@ namespace UnityEngine
         {
             get { return (Material[])m_materials.Clone(); }
             set { m_materials = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
-        public Material material
-        {
-            get { return m_materials.Length > 0 ? Instance(0) : null; }
-            set { SetFirst(value); }
         }
 
         public Material[] materials

@@ -2,7 +2,6 @@
 // Register is stand-in only; a GameObject registered there becomes a prefab asset, outside the scene.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -20,8 +19,6 @@ namespace UnityEngine
             s_assets[path] = asset;
         }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type type)
@@ -32,27 +29,5 @@ namespace UnityEngine
             var go = asset as GameObject;
             return go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            string prefix = path.TrimEnd('/') + "/";
-            return s_assets.Where(p => p.Key == path || p.Key.StartsWith(prefix) || path == "").Select(p => p.Value).OfType<T>().ToArray();
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            var request = new ResourceRequest { asset = Load<T>(path) };
-            request.Complete();
-            return request;
-        }
-
-        public static void UnloadAsset(Object asset) { }
-
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 }

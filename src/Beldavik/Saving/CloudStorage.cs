@@ -1,4 +1,3 @@
-using Beldavik;
 using UnityEngine;
 
 namespace Beldavik.Saving

@@ -87,8 +87,9 @@ namespace Beldavik.Saving
 
         /// <summary>
         /// Puts back the player's level, experience and inventory, and its position and swim state when the
-        /// storage comes from a save game; the class data was already given to the class manager when the
-        /// player woke up.
+        /// storage comes from a save game. The class data was given to the class manager when the player woke
+        /// up, before the level was back, so it is given again and the classes' stats follow the level. A
+        /// storage from character creation holds only the looks (level 0): the player keeps the rest.
         /// </summary>
         public void RestoreData(PlayerStorage storage)
         {
@@ -97,17 +98,22 @@ namespace Beldavik.Saving
             {
                 character.Level = storage.level;
                 character.Experience = storage.experience;
+                if (ClassManager != null)
+                {
+                    ClassManager.Load(storage.playerClassManagerSaveData);
+                    ClassManager.ForEachClass(pc => pc.CalculateStats(character));
+                }
             }
 
             Inventory inventory = GetComponent<Inventory>();
-            if (storage != null && inventory != null)
+            if (storage != null && storage.level > 0 && inventory != null)
             {
                 inventory.Gold = storage.gold;
                 Fill(inventory.UsableItemPages, storage.usableItems);
                 Fill(inventory.EquipableItemPages, storage.equipableItems);
             }
 
-            if (storage != null && storage.savePass == SavePass.SaveGame)
+            if (storage != null && storage.level > 0 && storage.savePass == SavePass.SaveGame)
             {
                 transform.position = storage.position;
                 transform.rotation = storage.rotation;

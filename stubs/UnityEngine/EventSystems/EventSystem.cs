@@ -16,15 +16,9 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { s_systems.RemoveAll(s => s == null); return s_systems.Count > 0 ? s_systems[0] : null; }
-            set
-            {
-                if (!s_systems.Remove(value)) return;
-                s_systems.Insert(0, value);
-            }
         }
 
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-        public bool alreadySelecting { get { return m_SelectionGuard; } }
 
         BaseEventData baseEventDataCache { get { return m_DummyData ?? (m_DummyData = new BaseEventData(this)); } }
 

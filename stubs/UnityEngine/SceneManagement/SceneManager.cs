@@ -28,19 +28,13 @@ namespace UnityEngine.SceneManagement
             s_builders.Add(new KeyValuePair<string, Action>(name, build));
         }
 
-        public static int sceneCountInBuildSettings { get { return s_builders.Count; } }
-
         public static Scene GetActiveScene() { return s_active; }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, mode); }
-
-        static string NameOf(int index) { return index >= 0 && index < s_builders.Count ? s_builders[index].Key : null; }
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
@@ -59,7 +53,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (var pending in s_pending.ToList())
             {
-                if (!pending.Value.allowSceneActivation) { pending.Value.progress = 0.9f; continue; }
+                if (!pending.Value.allowSceneActivation) continue;
                 s_pending.Remove(pending);
                 Scene scene = pending.Key;
                 if (scene.Mode == LoadSceneMode.Single)
@@ -69,7 +63,6 @@ namespace UnityEngine.SceneManagement
                         go.DestroyNow();
                     if (old.IsValid() && sceneUnloaded != null) sceneUnloaded(old);
                     s_active = scene;
-                    Time.LevelLoadTime = Time.time;
                 }
                 s_builders[scene.buildIndex].Value();
                 pending.Value.Complete();
@@ -88,7 +81,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_name; } }
         public int buildIndex { get { return m_name == null ? -1 : m_index; } }
-        public bool isLoaded { get { return m_name != null; } }
         public bool IsValid() { return m_name != null; }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_name == b.m_name; }
@@ -97,5 +89,5 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode() { return m_name == null ? 0 : m_name.GetHashCode(); }
     }
 
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 }

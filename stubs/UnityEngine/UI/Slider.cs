@@ -21,9 +21,7 @@ namespace UnityEngine.UI
 
         public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
 
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 
         protected virtual void Set(float input, bool sendCallback = true)
         {
