@@ -65,7 +65,9 @@ public static class Program
                 return 1;
             case "send":
                 GameObject target = Find(words[1]);
-                if (target != null) target.SendMessage(words[2], words.Length > 3 ? Argument(words[3]) : null);
+                object argument = words.Length > 3 ? Argument(words[3]) : null;
+                if (words[2] == "OnControllerColliderHit" && argument is Collider) argument = new ControllerColliderHit((Collider)argument);
+                if (target != null) target.SendMessage(words[2], argument);
                 return 1;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);
