@@ -79,34 +79,13 @@ public class ControllerTests
         InputManager.SetButton(button, false);
     }
 
-    /// <summary>Sets a field of a plain serializable object, as the inspector would.</summary>
-    static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
-    static GameObject Prefab(string path, Action<GameObject> build)
-    {
-        var go = new GameObject(path);
-        go.SetActive(false);
-        build(go);
-        Resources.Register(path, go);
-        go.SetActive(true);
-        return go;
-    }
-
     static Skill MakeSkill(string name, int energyCost, params EquipableType[] weapons)
     {
         var skill = new Skill();
-        Set(skill, "m_name", name);
-        Set(skill, "m_animationID", 7);
-        Set(skill, "m_requiredWeaponTypes", weapons);
-        Set(skill, "m_ranks", new[] { new SkillRank { energyCost = energyCost, cooldown = 5f } });
+        Inspector.Set(skill, "m_name", name);
+        Inspector.Set(skill, "m_animationID", 7);
+        Inspector.Set(skill, "m_requiredWeaponTypes", weapons);
+        Inspector.Set(skill, "m_ranks", new[] { new SkillRank { energyCost = energyCost, cooldown = 5f } });
         skill.Rank = 1;
         return skill;
     }
@@ -125,7 +104,7 @@ public class ControllerTests
         box.size = new Vector3(200f, 1f, 200f);
         box.center = new Vector3(0f, -0.5f, 0f);
 
-        GameObject cameraPrefab = Prefab("Test/Camera", go =>
+        GameObject cameraPrefab = PlayerTests.Prefab("Test/Camera", go =>
         {
             go.tag = "MainCamera";
             go.AddComponent<Camera>();
@@ -137,8 +116,8 @@ public class ControllerTests
             rpgCamera.presets.Add(new SimpleRpgCamera.Preset { reticleOffset = new Vector2(0f, 0f) });
             rpgCamera.presets.Add(new SimpleRpgCamera.Preset { reticleOffset = new Vector2(40f, 20f) });
         });
-        GameObject gemShopPrefab = Prefab("Test/GemShop", go => go.AddComponent<GemShop>());
-        GameObject hudPrefab = Prefab("Test/HUD", go =>
+        GameObject gemShopPrefab = PlayerTests.Prefab("Test/GemShop", go => go.AddComponent<GemShop>());
+        GameObject hudPrefab = PlayerTests.Prefab("Test/HUD", go =>
         {
             var hud = go.AddComponent<UIInterface>();
             var popupRoot = new GameObject("Notification");
@@ -188,7 +167,7 @@ public class ControllerTests
 
         foreach (PlayerClassType type in new[] { PlayerClassType.Warrior, PlayerClassType.Ranger, PlayerClassType.Mage })
         {
-            GameObject modelPrefab = Prefab("Test/" + type, model =>
+            GameObject modelPrefab = PlayerTests.Prefab("Test/" + type, model =>
             {
                 model.AddComponent<Animator>();
                 var landMotor = model.AddComponent<PlayerLandMotor>();
@@ -211,11 +190,11 @@ public class ControllerTests
             });
 
             var playerClass = new PlayerClass();
-            Set(playerClass, "m_modelPrefab", modelPrefab);
-            Set(playerClass, "m_icon", new Sprite { name = type + "Icon" });
-            Set(playerClass, "m_baseStats", new CharacterStats { MaxHealth = 100, MaxEnergy = 50 });
-            Set(playerClass, "m_weaponItemID", type == PlayerClassType.Warrior ? 1 : -1);
-            Set(playerClass, "m_quickSwapWeaponItemID", type == PlayerClassType.Warrior ? 3 : -1);
+            Inspector.Set(playerClass, "m_modelPrefab", modelPrefab);
+            Inspector.Set(playerClass, "m_icon", new Sprite { name = type + "Icon" });
+            Inspector.Set(playerClass, "m_baseStats", new CharacterStats { MaxHealth = 100, MaxEnergy = 50 });
+            Inspector.Set(playerClass, "m_weaponItemID", type == PlayerClassType.Warrior ? 1 : -1);
+            Inspector.Set(playerClass, "m_quickSwapWeaponItemID", type == PlayerClassType.Warrior ? 3 : -1);
             playerClass.skills = new[] { MakeSkill(type + " Strike", 20, EquipableType.Sword) };
             Inspector.Set(rig.Classes, "m_" + type.ToString().ToLower(), playerClass);
         }

@@ -33,7 +33,7 @@ public class PlayerTests
 
     static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
 
-    static GameObject Prefab(string path, Action<GameObject> build)
+    internal static GameObject Prefab(string path, Action<GameObject> build)
     {
         var go = new GameObject(path);
         go.SetActive(false);
