@@ -6,13 +6,12 @@ using RAIN.Entities;
 using RAIN.Entities.Aspects;
 using UnityEngine;
 using Xunit;
+using static ControllerTests;
 
 /// <summary>Issue 7: RAIN combat modules. The tests write what RAIN's sensors and behaviour trees would.</summary>
 public class AITests
 {
 	public AITests() { Engine.Reset(); }
-
-	static void Steps(int frames) { while (frames-- > 0) Engine.Step(1f / 30f); }
 
 	static GameObject Child(GameObject parent, string name)
 	{

@@ -10,6 +10,7 @@ using Xunit;
 using static Beldavik.Saving.SaveGameType;
 using static GooglePlayService;
 using static HudTests;
+using static ControllerTests;
 
 /// <summary>Issue 11: the cloud save sync menu and the gem shop.</summary>
 public class CloudTests : IDisposable
@@ -36,8 +37,6 @@ public class CloudTests : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
         if (Directory.Exists(m_dataPath)) Directory.Delete(m_dataPath, true);
     }
-
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(1f / 30f); }
 
     Button Add(string name, Component parent, UnityAction action = null)
     {

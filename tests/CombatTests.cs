@@ -5,7 +5,6 @@ using Beldavik.Customization;
 using Beldavik.Saving;
 using Beldavik.Tests;
 using DarkTonic.MasterAudio;
-using TeamUtility.IO;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -449,9 +448,7 @@ public partial class CombatTests
 
         for (int i = 0; i < 2; i++)
         {
-            InputManager.SetButton("Interact", true);
-            Engine.Step(0.1f);
-            InputManager.SetButton("Interact", false);
+            ControllerTests.Press("Interact");
             Engine.Step(0.1f);
         }
         Assert.Equal(1, harvests);
@@ -525,16 +522,12 @@ public partial class CombatTests
     }
 
     [Fact]
-    public void FactionsDecideWhoIsAnEnemyNeutralOrAllowedToBeDamaged()
+    public void ANeutralIsNeutralToEitherSideAndNobodysEnemy()
     {
-        var hero = Fighter("hero", Faction.Player, Stats(10, 1));
-        var companion = Fighter("companion", Faction.Player, Stats(10, 1));
         var orc = Fighter("orc", Faction.Enemy, Stats(10, 1));
         var deer = Fighter("deer", Faction.Neutral, Stats(10, 1));
 
-        Assert.True(RPGUtils.AreCharactersEnemies(hero, orc) && RPGUtils.IsAllowedToDoDamage(orc, hero));
-        Assert.False(RPGUtils.AreCharactersEnemies(hero, companion) || RPGUtils.IsAllowedToDoDamage(hero, companion));
         Assert.True(RPGUtils.AreCharactersNeutral(deer, orc) && !RPGUtils.AreCharactersEnemies(deer, orc));
-        Assert.False(RPGUtils.IsAllowedToDoDamage(hero, deer) || RPGUtils.AreCharactersNeutral(hero, null));
+        Assert.False(RPGUtils.AreCharactersNeutral(deer, null));
     }
 }

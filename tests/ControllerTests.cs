@@ -117,31 +117,7 @@ public class ControllerTests
             rpgCamera.presets.Add(new SimpleRpgCamera.Preset { reticleOffset = new Vector2(40f, 20f) });
         });
         GameObject gemShopPrefab = PlayerTests.Prefab("Test/GemShop", go => go.AddComponent<GemShop>());
-        GameObject hudPrefab = PlayerTests.Prefab("Test/HUD", go =>
-        {
-            var hud = go.AddComponent<UIInterface>();
-            var popupRoot = new GameObject("Notification");
-            popupRoot.transform.SetParent(go.transform, false);
-            var popup = popupRoot.AddComponent<NotificationPopup>();
-            var text = new GameObject("Text").AddComponent<Text>();
-            text.transform.SetParent(popupRoot.transform, false);
-            Inspector.Set(popup, "m_root", popupRoot.AddComponent<RectTransform>());
-            Inspector.Set(popup, "m_popup", popupRoot.GetComponent<RectTransform>());
-            Inspector.Set(popup, "m_text", text);
-            Inspector.Set(popup, "m_showTime", 2f);
-            Inspector.Set(hud, "m_notificationPopup", popup);
-            var buffIcons = new GameObject("BuffIcons");
-            buffIcons.transform.SetParent(go.transform, false);
-            Inspector.Set(hud, "m_buffIconRoot", buffIcons.AddComponent<RectTransform>());
-            foreach (string prompt in new[] { "m_climbPrompt", "m_levelUpPrompt", "m_interactPrompt" })
-            {
-                var promptObject = new GameObject(prompt);
-                promptObject.transform.SetParent(go.transform, false);
-                promptObject.AddComponent<Animator>();
-                promptObject.SetActive(false);
-                Inspector.Set(hud, prompt, promptObject);
-            }
-        });
+        GameObject hudPrefab = PlayerTests.Hud();
 
         var root = new GameObject("Player");
         root.SetActive(false);
@@ -491,7 +467,7 @@ public class ControllerTests
         Assert.Same(rig.Classes.Ranger, rig.Player.CurrentClass);
         Assert.Equal(0, deaths);
 
-        rig.Player.IsTakingLethalDamage = true;
+        rig.Classes.Mage.Health = 0;
         rig.Player.Character.TakeDamage(null, 500);
         Assert.Equal(1, deaths);
         Assert.True(rig.Player.IsDead);

@@ -13,6 +13,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static ControllerTests;
 
 /// <summary>Issue 12: character creation, avatars built at run time, saved looks, lip-sync.</summary>
 public class CustomizationTests
@@ -32,8 +33,6 @@ public class CustomizationTests
         go.SetActive(active);
         return go;
     }
-
-    static void Steps(int n) { while (n-- > 0) Engine.Step(Dt); }
 
     static AvatarOverlay Overlay(string name)
     {

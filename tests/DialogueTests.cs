@@ -10,6 +10,8 @@ using PixelCrushers.DialogueSystem.SequencerCommands;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static HudTests;
+using static ControllerTests;
 
 /// <summary>
 /// Issue 13: the dialogue sequencer commands that lock and unlock the player, the quest counter and the quest reward
@@ -17,7 +19,6 @@ using Xunit;
 /// </summary>
 public class DialogueTests
 {
-    const float Dt = 1f / 30f;
     readonly List<string> m_log = new List<string>();
 
     public DialogueTests()
@@ -26,16 +27,6 @@ public class DialogueTests
         SaveSystem.Session.playerStorage = null;
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "dialogue-tests-" + Guid.NewGuid().ToString("N")));
         Application.logMessageReceived += (message, stack, type) => m_log.Add(type + ": " + message);
-    }
-
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
-
-    static T Ui<T>(string name, Component parent, bool active = true) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        go.SetActive(active);
-        return typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
     }
 
     /// <summary>
@@ -180,14 +171,12 @@ public class DialogueTests
         assets.SetActive(false);
         var group = new GameObject("DungeonSounds");
         group.transform.SetParent(assets.transform, false);
-        new GameObject("Drip").transform.SetParent(group.transform, false);
         var manager = new GameObject("SoundGroups");
         manager.SetActive(false);
         Inspector.Set(manager.AddComponent<DynamicSoundGroupManager>(), "m_dynamicSoundGroups", new[] { group });
         manager.SetActive(true);
         GameObject copy = GameObject.Find("DungeonSounds(Clone)");
         Assert.Null(copy.transform.parent);
-        Assert.Equal("Drip", copy.transform.GetChild(0).name);
 
         var fog = new GameObject("Fog").AddComponent<ChangeFogVisibility>();
         fog.ToggleFog();

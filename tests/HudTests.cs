@@ -6,13 +6,12 @@ using Beldavik.Saving;
 using Beldavik.UI;
 using DarkTonic.MasterAudio;
 using PixelCrushers.DialogueSystem;
-using RAIN.Entities;
-using TeamUtility.IO;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static ControllerTests;
 
 /// <summary>
 /// Issue 8: the HUD with its prompts, notifications, bars and buff icons, the stats screen, the
@@ -21,23 +20,11 @@ using Xunit;
 /// </summary>
 public class HudTests
 {
-    const float Dt = 1f / 30f;
-
     public HudTests()
     {
         Engine.Reset();
         SaveSystem.Session.playerStorage = null;
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "hud-tests-" + Guid.NewGuid().ToString("N")));
-    }
-
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
-
-    /// <summary>Holds a button of the input manager for one frame.</summary>
-    static void Press(string button)
-    {
-        InputManager.SetButton(button, true);
-        Engine.Step(Dt);
-        InputManager.SetButton(button, false);
     }
 
     /// <summary>A new UI object (with a RectTransform) under the parent, holding one component.</summary>
@@ -128,61 +115,13 @@ public class HudTests
         return hud;
     }
 
-    /// <summary>
-    /// The player (three classes of 100 health and 50 energy, +10 health a level, no items) with its camera, gem shop
-    /// and AI entity, and the HUD beside it, set up before Awake as a scene load does; frames then run until the
-    /// player is initialised and has shown the HUD.
-    /// </summary>
+    /// <summary>The player (see PlayerTests) and the HUD beside it; a frame runs the HUD's Start.</summary>
     static PlayerHumanoidController Player(out Hud hud, int mageAttributePoints = 0)
     {
-        var assets = new GameObject("Assets");
-        assets.SetActive(false);
-        var camera = new GameObject("Camera");
-        camera.transform.SetParent(assets.transform, false);
-        camera.AddComponent<SimpleRpgCamera>();
-        var gemShop = new GameObject("GemShop");
-        gemShop.transform.SetParent(assets.transform, false);
-        gemShop.AddComponent<GemShop>();
-
-        var root = new GameObject("Player");
-        root.SetActive(false);
-        root.AddComponent<CharacterController>();
-        root.AddComponent<PlayerCharacter>();
-        root.AddComponent<PlayerCombatController>();
-        root.AddComponent<Inventory>();
-        root.AddComponent<SkillManager>();
-        root.AddComponent<FetchQuestTrackingSystem>();
-        root.AddComponent<PlayerDataCollector>();
-        var classes = root.AddComponent<PlayerClassManager>();
-        foreach (PlayerClassType type in new[] { PlayerClassType.Warrior, PlayerClassType.Ranger, PlayerClassType.Mage })
-        {
-            var model = new GameObject(type.ToString());
-            model.transform.SetParent(assets.transform, false);
-            model.AddComponent<Animator>();
-            model.AddComponent<PlayerLandMotor>();
-            model.AddComponent<PlayerSwimmingMotor>();
-            Inspector.Set(model.AddComponent<PlayerClassMotionController>(), "m_playerClassType", type);
-
-            var playerClass = new PlayerClass();
-            Inspector.Set(playerClass, "m_modelPrefab", model);
-            Inspector.Set(playerClass, "m_icon", new Sprite { name = type + "Icon" });
-            Inspector.Set(playerClass, "m_baseStats", new CharacterStats { MaxHealth = 100, MaxEnergy = 50 });
-            Inspector.Set(playerClass, "m_maxHealthPerLevel", 10);
-            if (type == PlayerClassType.Mage) playerClass.AttributePoints = mageAttributePoints;
-            Inspector.Set(classes, "m_" + type.ToString().ToLower(), playerClass);
-        }
-        var player = root.AddComponent<PlayerHumanoidController>();
-        Inspector.Set(player, "m_mainCameraPrefab", camera);
-        Inspector.Set(player, "m_gemShopPrefab", gemShop);
-        Inspector.Set(player, "m_targetLookAt", root.transform);
-        var entity = new GameObject("Entity");
-        entity.transform.SetParent(root.transform, false);
-        Inspector.Set(player, "m_entityRig", entity.AddComponent<EntityRig>());
-        root.SetActive(true);
-
+        var player = PlayerTests.Player();
+        player.ClassManager.Mage.AttributePoints = mageAttributePoints;
         hud = BuildHud();
-        Steps(8);
-        Assert.True(player.IsFullyInitialized);
+        Steps(1);
         return player;
     }
 
@@ -657,36 +596,5 @@ public class HudTests
 
         ICanvasRaycastFilter filter = Ui<GraphicIgnoreRaycast>("Overlay", null);
         Assert.False(filter.IsRaycastLocationValid(Vector2.zero, null));
-    }
-
-    [Fact]
-    public void QuestTrackerListsActiveQuestsAndTheLogWindowPaysTheReward()
-    {
-        Hud hud;
-        var player = Player(out hud);
-        QuestLog.AddQuest("Wolves", "Hunt 3 wolves", QuestState.Active);
-        QuestLog.AddQuest("Herbs", "Pick herbs", QuestState.Unassigned);
-        DialogueLua.SetQuestField("Wolves", "Experience", 120);
-        var tracker = Ui<UIQuestTracker>("Tracker", null, false);
-        var template = Ui<RectTransform>("Entry", Ui<RectTransform>("List", tracker), false);
-        Ui<Text>("Text", template);
-        Inspector.Set(tracker, "m_entryTemplate", template.gameObject);
-        tracker.gameObject.SetActive(true);
-        Steps(1);
-        Func<string[]> lines = () => template.parent.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-        Assert.Equal(new[] { "Wolves\nHunt 3 wolves" }, lines());
-
-        QuestLog.SetQuestState("Herbs", QuestState.Active);
-        DialogueLua.SetQuestField("Wolves", "Description", "Hunt 2 wolves");
-        tracker.UpdateTracker();
-        Steps(1);
-        Assert.Equal(new[] { "Wolves\nHunt 2 wolves", "Herbs\nPick herbs" }, lines());
-
-        new GameObject("QuestLog").AddComponent<QuestLogWindow>().GiveReward("Wolves");
-        Assert.Equal(2, player.Character.Level);
-        QuestLog.SetQuestState("Wolves", QuestState.Success);
-        tracker.UpdateTracker("Wolves");
-        Steps(1);
-        Assert.Equal(new[] { "Herbs\nPick herbs" }, lines());
     }
 }

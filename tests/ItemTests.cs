@@ -3,11 +3,12 @@ using System.Linq;
 using Beldavik.Saving;
 using Beldavik.UI;
 using DarkTonic.MasterAudio;
-using TeamUtility.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static HudTests;
+using static ControllerTests;
 
 /// <summary>Issue 9: containers and their screen, the stat field and drop slot, with the game's item data.</summary>
 public class ItemTests : IDisposable
@@ -23,16 +24,6 @@ public class ItemTests : IDisposable
 
     // An open screen keeps the game paused.
     public void Dispose() { TimeManager.UnPause(); }
-
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(1f / 30f); }
-
-    static T Ui<T>(string name, Component parent, bool active = true) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        go.SetActive(active);
-        return typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
-    }
 
     static T Field<T>(Component owner, string field, string name, Component parent = null) where T : Component
     {
@@ -135,9 +126,7 @@ public class ItemTests : IDisposable
         player.GetComponent<Inventory>().Gold = 250;
         var chest = Chest(3, new[] { E(0), E(1), U(101, 5), None }, new[] { E(2), E(3), None, None });
         chest.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-        InputManager.SetButton("Interact", true);
-        Steps(1);
-        InputManager.SetButton("Interact", false);
+        Press("Interact");
         Steps(1);
 
         var screen = Screen();

@@ -2,10 +2,11 @@ using System.Collections.Generic;
 using Beldavik.Saving;
 using Beldavik.SceneManagement;
 using Beldavik.UI;
-using TeamUtility.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static HudTests;
+using static ControllerTests;
 
 /// <summary>Issue 10: the world and local maps, fast travel between scenes, the streaming loading screen.</summary>
 public class MapTests : System.IDisposable
@@ -29,17 +30,7 @@ public class MapTests : System.IDisposable
             + "</FastTravelPoints>"));
     }
 
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
-
     static Sprite MapSprite(float width, float height) { return new Sprite { rect = new Rect(0f, 0f, width, height) }; }
-
-    static T Ui<T>(string name, Component parent, bool active = true) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        go.SetActive(active);
-        return typeof(T) == typeof(RectTransform) ? (T)(Component)go.transform : go.AddComponent<T>();
-    }
 
     /// <summary>Sets fields as the inspector holds them: name, value, name, value...</summary>
     static void Set(UnityEngine.Object target, params object[] fields)
@@ -95,9 +86,7 @@ public class MapTests : System.IDisposable
         PlayerTests.Player(withHud: true);
         Map map = BuildMap();
 
-        InputManager.SetButton("WorldMap", true);
-        Engine.Step(Dt);
-        InputManager.SetButton("WorldMap", false);
+        Press("WorldMap");
         Assert.True(map.Screen.IsOpen);
         Assert.Equal(0f, Time.timeScale);
         Assert.Same(map.World, map.Image.sprite); // no marker in the scene

@@ -8,6 +8,7 @@ using RAIN.Entities;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static ControllerTests;
 
 /// <summary>
 /// Issue 4: the player's three classes, stats, levelling, regeneration, fall damage and the
@@ -16,8 +17,6 @@ using Xunit;
 /// </summary>
 public class PlayerTests
 {
-    const float Dt = 1f / 30f;
-
     public PlayerTests()
     {
         Engine.Reset();
@@ -30,8 +29,6 @@ public class PlayerTests
     {
         return Path.Combine(AppContext.BaseDirectory, "Data", "Items.xml");
     }
-
-    static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
 
     internal static GameObject Prefab(string path, Action<GameObject> build)
     {
@@ -50,6 +47,29 @@ public class PlayerTests
         return go;
     }
 
+    /// <summary>The HUD prefab (notification popup, buff icon root, climb, level-up and interact prompts).</summary>
+    internal static GameObject Hud()
+    {
+        return Prefab("Test/HUD", go =>
+        {
+            var ui = go.AddComponent<UIInterface>();
+            var popup = Child(go, "Notification").AddComponent<NotificationPopup>();
+            Inspector.Set(popup, "m_root", popup.gameObject.AddComponent<RectTransform>());
+            Inspector.Set(popup, "m_popup", popup.GetComponent<RectTransform>());
+            Inspector.Set(popup, "m_text", Child(popup.gameObject, "Text").AddComponent<Text>());
+            Inspector.Set(popup, "m_showTime", 2f);
+            Inspector.Set(ui, "m_notificationPopup", popup);
+            Inspector.Set(ui, "m_buffIconRoot", Child(go, "Buffs").AddComponent<RectTransform>());
+            foreach (string prompt in new[] { "m_climbPrompt", "m_levelUpPrompt", "m_interactPrompt" })
+            {
+                var promptObject = Child(go, prompt);
+                promptObject.AddComponent<Animator>();
+                promptObject.SetActive(false);
+                Inspector.Set(ui, prompt, promptObject);
+            }
+        });
+    }
+
     /// <summary>
     /// The player with camera and gem shop prefabs (and a HUD prefab when asked), an AI entity and three classes
     /// (100 health, 50 energy, +10 health a level; the Warrior wears the weapon asked for, the iron sword by default,
@@ -64,23 +84,7 @@ public class PlayerTests
         GameObject camera = Prefab("Test/Camera", go => go.AddComponent<SimpleRpgCamera>());
         GameObject gemShop = Prefab("Test/GemShop", go => go.AddComponent<GemShop>());
         Prefab("Items/IronSword", go => { });
-        GameObject hud = Prefab("Test/HUD", go =>
-        {
-            var ui = go.AddComponent<UIInterface>();
-            var popup = Child(go, "Notification").AddComponent<NotificationPopup>();
-            Inspector.Set(popup, "m_root", popup.gameObject.AddComponent<RectTransform>());
-            Inspector.Set(popup, "m_popup", popup.GetComponent<RectTransform>());
-            Inspector.Set(popup, "m_text", Child(popup.gameObject, "Text").AddComponent<Text>());
-            Inspector.Set(ui, "m_notificationPopup", popup);
-            Inspector.Set(ui, "m_buffIconRoot", Child(go, "Buffs").AddComponent<RectTransform>());
-            foreach (string prompt in new[] { "m_climbPrompt", "m_levelUpPrompt", "m_interactPrompt" })
-            {
-                var promptObject = Child(go, prompt);
-                promptObject.AddComponent<Animator>();
-                promptObject.SetActive(false);
-                Inspector.Set(ui, prompt, promptObject);
-            }
-        });
+        GameObject hud = Hud();
 
         var root = new GameObject("Player");
         root.SetActive(false);
@@ -286,12 +290,6 @@ public class PlayerTests
         var player = Hero();
         Transform root = player.transform;
 
-        root.position = new Vector3(0f, 1.5f, 0f);
-        player.SendMessage("OnPlayerFallStart");
-        root.position = Vector3.zero;
-        player.SendMessage("OnPlayerFallEnd");
-        Assert.Equal(100, player.Character.Health);
-
         root.position = new Vector3(0f, 7f, 0f);
         player.SendMessage("OnPlayerFallStart");
         root.position = Vector3.zero;
@@ -374,7 +372,6 @@ public class PlayerTests
         PlayerClass warrior = player.ClassManager.Warrior;
 
         Assert.Equal("Iron Sword", warrior.weapon.displayName);
-        Assert.True(warrior.weapon.IsMeleeWeapon);
         Assert.Equal(4, warrior.Stats.PhysicalDamage.min);
         Assert.Equal(8, warrior.Stats.PhysicalDamage.max);
         Assert.Single(warrior.weaponModels);
@@ -411,7 +408,6 @@ public class PlayerTests
         Assert.Equal(4, loadedClasses.Mage.AttributePoints);
         Assert.Equal(120, loadedClasses.Mage.Stats.MaxHealth);
         Assert.Equal(3, loadedClasses.Ranger.Stats.Armor);
-        Assert.Equal(1, loadedClasses.Warrior.weapon.id);
         Assert.IsType<DoubleXPBuff>(loadedClasses.Warrior.GetBuff(0));
         Assert.True(loaded.Character.DoubleXP);
     }

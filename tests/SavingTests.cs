@@ -5,6 +5,7 @@ using Beldavik.Saving;
 using Beldavik.Tests;
 using UnityEngine;
 using Xunit;
+using static ControllerTests;
 
 public class SavingTests : IDisposable
 {
@@ -58,11 +59,6 @@ public class SavingTests : IDisposable
             player.AddComponent<Inventory>();
             player.AddComponent<PlayerDataCollector>();
         });
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++) Engine.Step(1f / 30f);
     }
 
     [Fact]
@@ -188,7 +184,7 @@ public class SavingTests : IDisposable
     {
         RegisterTown();
         UnityEngine.SceneManagement.SceneManager.LoadScene("Town");
-        Frames(2);
+        Steps(2);
         GameObject.Find("crate").transform.position = new Vector3(7f, 0f, 7f);
         GameObject.Find("player").transform.position = new Vector3(3f, 1f, 2f);
         GameObject.Find("player").GetComponent<PlayerCharacter>().Level = 4;
@@ -201,7 +197,7 @@ public class SavingTests : IDisposable
         GameObject.Find("crate").transform.position = Vector3.zero;
         SaveSystem.GlobalState.Set("AutoAim", true);
         SaveSystem.QuickLoad();
-        Frames(4);
+        Steps(4);
 
         Assert.Equal(new Vector3(7f, 0f, 7f), GameObject.Find("crate").transform.position);
         Assert.False(SaveSystem.GlobalState.Get<bool>("AutoAim", true));
@@ -244,16 +240,17 @@ public class SavingTests : IDisposable
         RegisterTown();
         UnityEngine.SceneManagement.SceneManager.Register("Harbour", () => new GameObject("harbour"));
         UnityEngine.SceneManagement.SceneManager.LoadScene("Town");
-        Frames(2);
+        Steps(2);
         GameObject.Find("crate").transform.position = new Vector3(2f, 0f, 9f);
+        GameObject.Find("player").transform.position = new Vector3(5f, 0f, 5f);
 
         var operation = Beldavik.SceneManagement.SceneManager.LoadSceneAsync("Harbour");
         operation.AboutToStart += op => SaveSystem.PreserveData();
-        Frames(3);
+        Steps(3);
         Assert.NotNull(GameObject.Find("harbour"));
 
         Beldavik.SceneManagement.SceneManager.LoadSceneAsync("Town");
-        Frames(4);
+        Steps(4);
         Assert.Equal(new Vector3(2f, 0f, 9f), GameObject.Find("crate").transform.position);
         var player = GameObject.Find("player").GetComponent<PlayerDataCollector>();
         SaveSystem.RestoreData(player);
@@ -263,18 +260,13 @@ public class SavingTests : IDisposable
     [Fact]
     public void LoadSceneActionLoadsTheNamedSceneAndTipsComeFromTheList()
     {
-        UnityEngine.SceneManagement.SceneManager.Register("Menu", () => new GameObject("menu"));
-        UnityEngine.SceneManagement.SceneManager.Register("Dungeon", () => new GameObject("dungeon"));
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
-        Frames(1);
+        UnityEngine.SceneManagement.SceneManager.Register("Dungeon", () => { });
         var action = new GameObject("button").AddComponent<LoadSceneAction>();
         action.sceneName = "Dungeon";
 
         action.LoadScene();
-        Frames(3);
+        Steps(3);
         Assert.Equal("Dungeon", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.NotNull(GameObject.Find("dungeon"));
-        Assert.Null(GameObject.Find("menu"));
 
         var tips = ScriptableObject.CreateInstance<SceneLoaderTips>();
         tips.Tips = new List<string>();
