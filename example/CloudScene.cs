@@ -117,7 +117,7 @@ public static class CloudScene
         return component;
     }
 
-    static Text Shown(Text text)
+    internal static Text Shown(Text text)
     {
         text.gameObject.AddComponent<ShownText>();
         return text;

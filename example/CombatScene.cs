@@ -1,7 +1,10 @@
 // Issue 6's part of the Main scene, as the scene file holds it: an orc with a sword, the damage numbers, and (once the
-// player is in the scene) a training dummy with its sight trigger. Swings and contacts are the host's part:
-//   send Orc/Sword OnEnableCollision        the swing's animation event
-//   send Orc/Sword OnTriggerEnter Player    the contact the physics engine reports (the argument names a collider)
+// player is in the scene) a training dummy with its sight trigger. A fired projectile's contact with a character's
+// hitbox is reported as the physics engine would. Swings and other contacts are the host's part:
+//   send Orc/Sword OnEnableCollision                the swing's animation event
+//   send Orc/Sword OnTriggerEnter Player/Hitbox     the contact the physics engine reports (the argument names a collider)
+//   send TrainingDummy/Sight OnTriggerEnter Player  the dummy sees the player and becomes its target
+using System.Collections.Generic;
 using Beldavik.Tests;
 using UnityEngine;
 
@@ -10,6 +13,7 @@ public static class CombatScene
     public static void Build()
     {
         BuildDamagePopups();
+        new GameObject("ProjectileContacts").AddComponent<ProjectileContacts>();
         BuildOrc();
         if (PlayerController.GetInstance() != null)
             BuildTrainingDummy();
@@ -45,7 +49,7 @@ public static class CombatScene
 
     static void BuildOrc()
     {
-        var stats = new CharacterStats { MaxHealth = 150, MaxEnergy = 20, Armor = 10, StaggerChance = 30, PhysicalDamage = new DamageRange { min = 8, max = 12 } };
+        var stats = new CharacterStats { MaxHealth = 150, MaxEnergy = 20, Armor = 10, StaggerChance = 30, PhysicalDamage = new DamageRange { min = 10, max = 10 } };
         var orc = Fighter("Orc", Faction.Enemy, "Enemy", stats, new Vector3(4f, 0f, 6f));
         var sword = Inactive<SwordStatus>("Sword", orc.transform);
         var blade = sword.gameObject.AddComponent<BoxCollider>();
@@ -77,6 +81,35 @@ public static class CombatScene
         sight.gameObject.SetActive(true);
         dummy.gameObject.SetActive(true);
         Debug.Log("Training dummy ready: health " + dummy.Health + "/" + dummy.Stats.MaxHealth);
+    }
+
+    /// <summary>
+    /// The physics engine's part for flying projectiles: when a fired projectile's collider comes to overlap a
+    /// character's hitbox, the projectile gets OnTriggerEnter with that hitbox, once for as long as they overlap.
+    /// </summary>
+    class ProjectileContacts : MonoBehaviour
+    {
+        HashSet<KeyValuePair<Collider, Collider>> m_touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        void FixedUpdate()
+        {
+            var touching = new HashSet<KeyValuePair<Collider, Collider>>();
+            foreach (PooledProjectile projectile in FindObjectsOfType<PooledProjectile>())
+            {
+                Collider shot = projectile.GetComponent<Collider>();
+                if (!shot.enabled) continue;
+                foreach (CharacterHitbox hitbox in FindObjectsOfType<CharacterHitbox>())
+                {
+                    Collider body = hitbox.GetComponent<Collider>();
+                    Bounds a = shot.bounds, b = body.bounds;
+                    if (a.min.x > b.max.x || b.min.x > a.max.x || a.min.y > b.max.y || b.min.y > a.max.y || a.min.z > b.max.z || b.min.z > a.max.z) continue;
+                    var pair = new KeyValuePair<Collider, Collider>(shot, body);
+                    touching.Add(pair);
+                    if (!m_touching.Contains(pair)) projectile.SendMessage("OnTriggerEnter", body);
+                }
+            }
+            m_touching = touching;
+        }
     }
 
     /// <summary>A new inactive object with one component, so that its fields are set before Awake runs.</summary>

@@ -2,9 +2,11 @@
 // the inspector would hold in their fields. They need the player: call Build once the player object is active, before
 // its first frame. Paths for the click command: HUD/StatsButton opens the stats screen; Menus/StatsScreen/Next,
 // .../Previous switch class, .../<Class>Tab is a class tab, .../Attributes/<Attribute>/Increase spends a point,
-// .../Close asks to confirm changed points, .../Confirm/Keep and .../Confirm/Revert answer it.
+// .../Close asks to confirm changed points, .../Confirm/Keep and .../Confirm/Revert answer it. Notifications, the
+// enemy health bar and each change of the player's buffs (stats and HUD icons) are logged.
 using System;
 using System.IO;
+using System.Linq;
 using Beldavik.UI;
 using DarkTonic.MasterAudio;
 using UnityEngine;
@@ -33,7 +35,7 @@ public static class HudScene
         var popupRect = Ui<RectTransform>("Popup", popupRoot);
         Inspector.Set(popup, "m_root", popupRoot);
         Inspector.Set(popup, "m_popup", popupRect);
-        Inspector.Set(popup, "m_text", Ui<Text>("Text", popupRect));
+        Inspector.Set(popup, "m_text", CloudScene.Shown(Ui<Text>("Text", popupRect)));
         Inspector.Set(popup, "m_showTime", 2f);
         Inspector.Set(popup, "m_scaleUpTime", new Vector2(0.2f, 0.2f));
         Inspector.Set(popup, "m_scaleDownTime", new Vector2(0.2f, 0.2f));
@@ -58,11 +60,16 @@ public static class HudScene
         EnemyHealthBar enemyBar = Ui<EnemyHealthBar>("EnemyHealthBar", hud);
         Inspector.Set(enemyBar, "m_healthBar", Ui<Image>("Fill", enemyBar));
         Inspector.Set(enemyBar, "m_enemyName", Ui<Text>("Name", enemyBar));
+        enemyBar.gameObject.AddComponent<ShownBar>();
 
         UIStatsScreen stats = BuildStatsScreen();
         Ui<Button>("StatsButton", hud).onClick.AddListener(stats.Open);
 
         hud.gameObject.SetActive(true);
+        Transform buffIcons = hud.transform.Find("Buffs");
+        PlayerController.GetInstance().Character.BuffsChanged += c => Debug.Log("Buffs: attack power " + c.Stats.AttackPower
+            + ", armor " + c.Stats.Armor + ", spell power " + c.Stats.SpellPower + ", energy " + c.Energy + "; HUD icons: "
+            + string.Join(", ", buffIcons.GetComponentsInChildren<BuffIcon>().Select(i => i.transform.Find("Icon").GetComponent<Image>().overrideSprite.name)));
         stats.transform.parent.gameObject.SetActive(true);
         Debug.Log("HUD ready: health, energy and XP bars, enemy health bar; stats screen with "
             + stats.GetComponentsInChildren<StatField>(true).Length + " stat rows");
@@ -118,6 +125,25 @@ public static class HudScene
         screen.ConfirmationWindow = confirm;
         Inspector.Set(menus, "m_states", new MenuState[] { screen });
         return screen;
+    }
+
+    /// <summary>Prints the enemy health bar's name and health when it shows or they change, as the screen would show them.</summary>
+    class ShownBar : MonoBehaviour
+    {
+        string m_shown;
+
+        void LateUpdate()
+        {
+            string shown = transform.Find("Name").GetComponent<Text>().text + ", health "
+                + Mathf.RoundToInt(transform.Find("Fill").GetComponent<Image>().fillAmount * 100f) + "%";
+            if (shown != m_shown) Debug.Log("[EnemyHealthBar] " + shown);
+            m_shown = shown;
+        }
+
+        void OnDisable()
+        {
+            m_shown = null;
+        }
     }
 
     /// <summary>A data file the game ships (src/Data), copied beside the program.</summary>

@@ -3,11 +3,24 @@
 // gem-shop prefabs, regeneration and fall damage, standing on the ground. The HUD is HudScene's: build it right after
 // this, before the first frame. Each class change, level up, hit and death is logged. A class's motion controller
 // reports a fall (OnPlayerFallStart/OnPlayerFallEnd) when the player drops from a height, and the fall damage follows.
+// The player has its hitbox (Player/Hitbox) and aim; the sword and shield prefabs hit through their trigger colliders;
+// the Ranger's arrows and the Mage's spells come from projectile sources under the player; each class has one skill
+// (Warrior: Battle Cry, +5 attack power; Ranger: Hunter's Hide, +10 armor; Mage: Arcane Surge, +5 spell power, for
+// 10-15 s), and the Warrior blocks half the hits at random (the shield then takes off 20%). Animation events and
+// contacts are sent:
+//   send Player OnEnableSwordCollision 1, send Player OnDisableSwordCollision 1    a swing's start and end
+//   send Player/Warrior(Clone)/Hip/IronSword(Clone) OnTriggerEnter Orc/Hitbox     the blade meets the orc (once drawn,
+//       with button SheatheWeapon and send Player OnTakeWeaponFromMountSlot, it is under RightHand instead of Hip)
+//   button Skill_0, then send Player/Warrior(Clone) OnSkillAnimationStart, OnExecuteSkill, OnSkillAnimationEnd
+//   button Class_Ranger or Class_Mage, then send Player OnInstantiateProjectile, send Player OnFireProjectile: the shot
+//       flies at the target (CombatScene reports its contacts)
 using System;
 using System.IO;
 using Beldavik.Customization;
 using RAIN.Entities;
+using RootMotion.FinalIK;
 using UnityEngine;
+using UnityEngine.Events;
 
 public static class PlayerScene
 {
@@ -15,7 +28,10 @@ public static class PlayerScene
     {
         // The item data the game ships (src/Data/Items.xml, copied beside the program) and the items' models.
         Resources.Register(ItemDatabase.ResourcePath, new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Items.xml"))));
-        foreach (string item in new[] { "IronSword", "WoodenShield", "HuntingBow", "OakStaff" })
+        // The sword and the shield hit through their trigger colliders, which the swing's animation events switch on.
+        Prefab("Items/IronSword", go => { go.AddComponent<BoxCollider>().isTrigger = true; go.AddComponent<SwordStatus>(); });
+        Prefab("Items/WoodenShield", go => { go.AddComponent<BoxCollider>().isTrigger = true; go.AddComponent<ShieldStatus>(); });
+        foreach (string item in new[] { "HuntingBow", "OakStaff" })
             Prefab("Items/" + item, go => { });
 
         var ground = new GameObject("Ground").AddComponent<BoxCollider>();
@@ -46,13 +62,30 @@ public static class PlayerScene
         root.AddComponent<PlayerBreathController>();
         PlayerClassManager classes = root.AddComponent<PlayerClassManager>();
 
-        Inspector.Set(classes, "m_warrior", Class(PlayerClassType.Warrior, 1, 2, new CharacterStats { MaxHealth = 150, MaxEnergy = 40, HealthRegenRate = 2, EnergyRegenRate = 1, Armor = 10, AttackPower = 3, AttackSpeed = 100, DamageMultiplier = 1f }));
-        Inspector.Set(classes, "m_ranger", Class(PlayerClassType.Ranger, 3, -1, new CharacterStats { MaxHealth = 110, MaxEnergy = 60, HealthRegenRate = 1, EnergyRegenRate = 2, Armor = 5, AttackPower = 2, AttackSpeed = 100, DamageMultiplier = 1f }));
-        Inspector.Set(classes, "m_mage", Class(PlayerClassType.Mage, 5, -1, new CharacterStats { MaxHealth = 90, MaxEnergy = 100, HealthRegenRate = 1, EnergyRegenRate = 3, SpellPower = 4, AttackSpeed = 100, DamageMultiplier = 1f }));
+        PlayerClass warrior = Class(PlayerClassType.Warrior, 1, 2, new CharacterStats { MaxHealth = 150, MaxEnergy = 40, HealthRegenRate = 2, EnergyRegenRate = 1, Armor = 10, AttackPower = 3, AttackSpeed = 100, DamageMultiplier = 1f },
+            LearntSkill("Battle Cry", 1, new SkillRank { energyCost = 30, cooldown = 10f, buffDuration = 10f, attackPower = 5 }));
+        PlayerClass ranger = Class(PlayerClassType.Ranger, 3, -1, new CharacterStats { MaxHealth = 110, MaxEnergy = 60, HealthRegenRate = 1, EnergyRegenRate = 2, Armor = 5, AttackPower = 2, AttackSpeed = 100, DamageMultiplier = 1f },
+            LearntSkill("Hunter's Hide", 2, new SkillRank { energyCost = 20, cooldown = 30f, buffDuration = 15f, armor = 10 }));
+        PlayerClass mage = Class(PlayerClassType.Mage, 5, -1, new CharacterStats { MaxHealth = 90, MaxEnergy = 100, HealthRegenRate = 1, EnergyRegenRate = 3, SpellPower = 4, AttackSpeed = 100, DamageMultiplier = 1f },
+            LearntSkill("Arcane Surge", 3, new SkillRank { energyCost = 30, cooldown = 30f, buffDuration = 15f, spellPower = 5 }));
+        Inspector.Set(warrior, "m_chanceForRandomBlock", 50);
+        Inspector.Set(ranger, "quiverProjectile", Projectile(root, "Arrow"));
+        Inspector.Set(mage, "weaponProjectile", Projectile(root, "Spell"));
+        Inspector.Set(classes, "m_warrior", warrior);
+        Inspector.Set(classes, "m_ranger", ranger);
+        Inspector.Set(classes, "m_mage", mage);
 
         var look = Child(root, "TargetLookAt");
         look.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        var hitbox = Child(root, "Hitbox");
+        var body = hitbox.AddComponent<BoxCollider>();
+        body.size = new Vector3(0.8f, 2f, 0.8f);
+        body.center = new Vector3(0f, 1f, 0f);
+        hitbox.AddComponent<CharacterHitbox>();
+        var aim = root.AddComponent<PlayerAimController>();
+        Inspector.Set(aim, "m_aimStrengthByDistance", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(20f, 0.5f)));
         var player = root.AddComponent<PlayerHumanoidController>();
+        Inspector.Set(player, "m_hitbox", body);
         Inspector.Set(player, "m_mainCameraPrefab", camera);
         Inspector.Set(player, "m_gemShopPrefab", gemShop);
         Inspector.Set(player, "m_targetLookAt", look.transform);
@@ -72,8 +105,9 @@ public static class PlayerScene
         return player;
     }
 
-    /// <summary>A class with its model prefab (motion controller and weapon sockets), stats and the items it wears.</summary>
-    static PlayerClass Class(PlayerClassType type, int weaponID, int shieldID, CharacterStats stats)
+    /// <summary>A class with its model prefab (motion controller, aim IK and weapon sockets), stats, the items it wears
+    /// and its skill.</summary>
+    static PlayerClass Class(PlayerClassType type, int weaponID, int shieldID, CharacterStats stats, Skill skill)
     {
         GameObject model = Prefab("Prefabs/" + type, go =>
         {
@@ -96,6 +130,8 @@ public static class PlayerScene
             Inspector.Set(motion, "m_groundMask", (LayerMask)1);
             Inspector.Set(motion, "m_groundCheckDistance", 20f);
             Inspector.Set(motion, "m_turnSpeedInExploration", 10f);
+            Inspector.Set(motion, "m_autoAimRange", 20f);
+            go.AddComponent<AimIK>();
         });
 
         var playerClass = new PlayerClass();
@@ -106,7 +142,48 @@ public static class PlayerScene
         Inspector.Set(playerClass, "m_maxEnergyPerLevel", 5);
         Inspector.Set(playerClass, "m_weaponItemID", weaponID);
         Inspector.Set(playerClass, "m_shieldItemID", shieldID);
+        Inspector.Set(playerClass, "skills", new[] { skill });
         return playerClass;
+    }
+
+    /// <summary>A learnt skill of one rank, with its icon.</summary>
+    static Skill LearntSkill(string name, int animationID, SkillRank rank)
+    {
+        var skill = new Skill();
+        Inspector.Set(skill, "m_name", name);
+        Inspector.Set(skill, "m_icon", new Sprite { name = name + " icon" });
+        Inspector.Set(skill, "m_animationID", animationID);
+        Inspector.Set(skill, "m_ranks", new[] { rank });
+        Inspector.Set(skill, "m_rank", 1);
+        return skill;
+    }
+
+    /// <summary>
+    /// A projectile source under the player, whose pool spawns copies of a projectile prefab that flies forward at
+    /// 30 m/s once fired, hits characters and returns to the pool after 2 s.
+    /// </summary>
+    static CombatProjectile Projectile(GameObject player, string name)
+    {
+        var template = new GameObject(name);
+        template.SetActive(false);
+        template.AddComponent<SphereCollider>().radius = 0.1f;
+        var projectile = template.AddComponent<PooledProjectile>();
+        var mover = template.AddComponent<ProjectileController>();
+        var status = template.AddComponent<ProjectileStatus>();
+        Inspector.Set(projectile, "m_lifespan", 2f);
+        Inspector.Set(mover, "m_direction", Vector3.forward);
+        Inspector.Set(mover, "m_speed", 30f);
+        var onFired = new UnityEvent();
+        onFired.AddListener(mover.OnFired);
+        var onFreed = new UnityEvent();
+        onFreed.AddListener(mover.OnExpired);
+        onFreed.AddListener(status.OnExpired);
+        Inspector.Set(projectile, "m_onFired", onFired);
+        Inspector.Set(projectile, "m_onPooledInstanceFreed", onFreed);
+
+        var source = Child(player, name + "Source").AddComponent<CombatProjectile>();
+        Inspector.Set(source, "m_projectileTemplate", template);
+        return source;
     }
 
     /// <summary>A prefab asset registered under its Resources path.</summary>

@@ -19,6 +19,9 @@ public static class Scenes
         Inspector.Set(npc, "m_stats", new CharacterStats { MaxHealth = 120, MaxEnergy = 40, Armor = 5 });
         Inspector.Set(npc, "m_level", 3);
         npc.HealthDepleted += c => Debug.Log(c.name + " died");
+        var hitbox = Build<CharacterHitbox>("Hitbox", npc.transform);
+        hitbox.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+        hitbox.gameObject.SetActive(true);
         npc.gameObject.SetActive(true);
         Debug.Log("Villager ready: level " + npc.Level + ", health " + npc.Health + "/" + npc.Stats.MaxHealth + ", energy " + npc.Energy + "/" + npc.Stats.MaxEnergy);
 

@@ -404,7 +404,12 @@ public class PlayerClass
 
         GameObject instance = Object.Instantiate(prefab);
         if (model != null)
+        {
             instance.transform.SetParent(model.transform, false);
+            // The weapon and shield hit for the player that wields them.
+            foreach (IAttackStatus attackStatus in instance.GetComponents<IAttackStatus>())
+                attackStatus.SetAttacker(model.GetComponentInParent<Character>());
+        }
         return instance.transform;
     }
 

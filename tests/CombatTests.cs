@@ -82,6 +82,29 @@ public partial class CombatTests
         return go.AddComponent<T>();
     }
 
+    /// <summary>A projectile source whose pooled template flies forward at 10 m/s once fired and hits characters.</summary>
+    static CombatProjectile Shots(string name, GameObject hitEffectPrefab = null)
+    {
+        var shot = Part<PooledProjectile>(name, null, typeof(SphereCollider));
+        var mover = shot.gameObject.AddComponent<ProjectileController>();
+        var status = shot.gameObject.AddComponent<ProjectileStatus>();
+        Inspector.Set(shot, "m_lifespan", 1f);
+        Inspector.Set(mover, "m_direction", Vector3.forward);
+        Inspector.Set(mover, "m_speed", 10f);
+        Inspector.Set(status, "m_characterHitEffectPrefab", hitEffectPrefab);
+        var onFired = new UnityEvent();
+        onFired.AddListener(mover.OnFired);
+        var onFreed = new UnityEvent();
+        onFreed.AddListener(mover.OnExpired);
+        onFreed.AddListener(status.OnExpired);
+        Inspector.Set(shot, "m_onFired", onFired);
+        Inspector.Set(shot, "m_onPooledInstanceFreed", onFreed);
+        var source = Part<CombatProjectile>(name + "_source", null);
+        Inspector.Set(source, "m_projectileTemplate", shot.gameObject);
+        source.gameObject.SetActive(true);
+        return source;
+    }
+
     static SwordStatus Sword(Character owner)
     {
         var sword = Part<SwordStatus>("sword", owner.transform, typeof(BoxCollider));
@@ -152,6 +175,41 @@ public partial class CombatTests
         Assert.Same(player.Character, hit.attacker);
         Assert.Equal(sword.transform.position, hit.position);
         Assert.Same(orc, player.CombatController.CurrentTarget);
+    }
+
+    [Fact]
+    public void TheWarriorsSwordHitsForThePlayerOnceASwingAndSparesANeutral()
+    {
+        PlayerTests.Prefab("Items/IronSword", go => { go.AddComponent<BoxCollider>().isTrigger = true; go.AddComponent<SwordStatus>(); });
+        Popups();
+        var player = Player();
+        var orc = Fighter("orc", Faction.Enemy, Stats(100, 0));
+        var villager = Fighter("villager", Faction.Neutral, Stats(100, 0));
+        Engine.Step(0.1f);
+        var sword = player.CurrentClass.weaponModels[0].GetComponent<SwordStatus>();
+
+        for (int swing = 1; swing <= 2; swing++)
+        {
+            player.SendMessage("OnEnableSwordCollision", 1);
+            sword.SendMessage("OnTriggerEnter", Hitbox(villager));
+            sword.SendMessage("OnTriggerEnter", Hitbox(orc));
+            sword.SendMessage("OnTriggerEnter", Hitbox(orc));
+            Assert.Equal(100 - 10 * swing, orc.Health);
+        }
+        Assert.Equal(100, villager.Health);
+    }
+
+    [Fact]
+    public void AnEnemysSwordHitsThePlayerThroughItsHitbox()
+    {
+        var player = Player();
+        var orc = Fighter("orc", Faction.Enemy, Stats(100, 12));
+        var sword = Sword(orc);
+        Engine.Step(0.1f);
+
+        sword.OnEnableCollision();
+        sword.SendMessage("OnTriggerEnter", player.GetComponentInChildren<CharacterHitbox>().GetComponent<Collider>());
+        Assert.Equal(88, player.Character.Health);
     }
 
     [Fact]
@@ -241,23 +299,7 @@ public partial class CombatTests
         var archer = Fighter("archer", Faction.Enemy, Stats(100, 15));
         var target = Fighter("target", Faction.Player, Stats(100, 0));
         target.transform.position = new Vector3(0, 0, 5);
-        var arrow = Part<PooledProjectile>("arrow", null, typeof(SphereCollider));
-        var mover = arrow.gameObject.AddComponent<ProjectileController>();
-        var status = arrow.gameObject.AddComponent<ProjectileStatus>();
-        Inspector.Set(arrow, "m_lifespan", 1f);
-        Inspector.Set(mover, "m_direction", Vector3.forward);
-        Inspector.Set(mover, "m_speed", 10f);
-        Inspector.Set(status, "m_characterHitEffectPrefab", EffectPrefab("blood", 0.5f));
-        var onFired = new UnityEvent();
-        onFired.AddListener(mover.OnFired);
-        var onFreed = new UnityEvent();
-        onFreed.AddListener(mover.OnExpired);
-        onFreed.AddListener(status.OnExpired);
-        Inspector.Set(arrow, "m_onFired", onFired);
-        Inspector.Set(arrow, "m_onPooledInstanceFreed", onFreed);
-        var quiver = Part<CombatProjectile>("quiver", null);
-        Inspector.Set(quiver, "m_projectileTemplate", arrow.gameObject);
-        quiver.gameObject.SetActive(true);
+        var quiver = Shots("arrow", EffectPrefab("blood", 0.5f));
 
         var shot = quiver.SpawnAndFire(archer, Vector3.zero, null, new Vector3(0, 0, 10));
         Assert.True(shot.gameObject.activeSelf && shot.GetComponent<Collider>().enabled);
@@ -274,6 +316,38 @@ public partial class CombatTests
         Assert.False(quiver.AnyActiveInstances);
         Assert.Empty(PlayingEffects());
         Assert.Same(shot, quiver.Spawn());
+    }
+
+    [Fact]
+    public void TheBowAndTheStaffFireTheirClassProjectileAtTheTargetAndItHurts()
+    {
+        // The game's item data: the bow and the staff with their hand sockets.
+        Resources.Register(ItemDatabase.ResourcePath, new TextAsset(System.IO.File.ReadAllText(AppContext.BaseDirectory + "/Data/Items.xml")));
+        var rig = ControllerTests.Build();
+        PlayerClass warrior = rig.Player.CurrentClass;
+        warrior.quiverProjectile = Shots("arrow");
+        warrior.weaponProjectile = Shots("spell");
+        var orc = Fighter("orc", Faction.Enemy, Stats(100, 0));
+        orc.transform.position = new Vector3(3f, 0f, 4f);
+        rig.Player.CombatController.OnRegisterEnemy(orc);
+        GameObject fired = null;
+        rig.Player.ProjectileFired += shot => fired = shot;
+
+        // The bow shoots from the quiver, the staff its own spell.
+        int health = orc.Health;
+        foreach (var weapon in new[] { (id: 3, source: warrior.quiverProjectile), (id: 5, source: warrior.weaponProjectile) })
+        {
+            warrior.Equip(weapon.id, -1, -1);
+            rig.Player.SendMessage("OnInstantiateProjectile");
+            rig.Player.SendMessage("OnFireProjectile");
+            Engine.Step(0.25f);
+            Engine.Step(0.25f);
+            Assert.StartsWith("[POOLED_PROJECTILE]_" + weapon.source.name, fired.name);
+            Assert.True(Vector3.Dot(fired.transform.forward, (orc.transform.position - fired.transform.position).normalized) > 0.999f);
+            fired.SendMessage("OnTriggerEnter", Hitbox(orc));
+            Assert.True(orc.Health < health);
+            health = orc.Health;
+        }
     }
 
     // ---- Job 5: visual effects and damage numbers ----

@@ -407,6 +407,29 @@ public class ControllerTests
     }
 
     [Fact]
+    public void ASkillsExecuteEventGivesItsBuffWithTheSkillsIconUntilItRunsOut()
+    {
+        var rig = Build();
+        PlayerClass warrior = rig.Player.CurrentClass;
+        Skill skill = warrior.skills[0];
+        Inspector.Set(skill, "m_icon", new Sprite { name = "StrikeIcon" });
+        Inspector.Set(skill, "m_ranks", new[] { new SkillRank { energyCost = 20, buffDuration = 1f, attackPower = 5 } });
+
+        Press("Skill_0");
+        rig.Event("OnSkillAnimationStart");
+        Engine.Step(Dt);
+        Assert.Equal(0, rig.Player.Character.Stats.AttackPower);
+        rig.Event("OnExecuteSkill");
+        Engine.Step(Dt);
+        Assert.Equal(5, rig.Player.Character.Stats.AttackPower);
+        Assert.Equal("StrikeIcon", warrior.GetBuff(0).Icon.name);
+
+        Steps(31);
+        Assert.Equal(0, warrior.BuffCount);
+        Assert.Equal(0, rig.Player.Character.Stats.AttackPower);
+    }
+
+    [Fact]
     public void HotkeysChangeClassInteractAndSaveOrLogWhyNot()
     {
         string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");

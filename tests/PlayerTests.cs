@@ -73,7 +73,8 @@ public class PlayerTests
     /// <summary>
     /// The player with camera and gem shop prefabs (and a HUD prefab when asked), an AI entity and three classes
     /// (100 health, 50 energy, +10 health a level; the Warrior wears the weapon asked for, the iron sword by default,
-    /// and blocks at random by blockChance), regeneration and fall damage, set up before Awake as a scene load does;
+    /// and blocks at random by blockChance; the sword's model is the test's own, if it brought one), regeneration and
+    /// fall damage, set up before Awake as a scene load does;
     /// frames then run until it is initialised. Other parts' tests build their player with it too.
     /// </summary>
     internal static PlayerHumanoidController Player(int healthRegen = 0, int blockChance = 0, bool withHud = false, int warriorWeaponID = 1)
@@ -83,7 +84,8 @@ public class PlayerTests
             Resources.Register(ItemDatabase.ResourcePath, new TextAsset(File.ReadAllText(ItemsFile())));
         GameObject camera = Prefab("Test/Camera", go => go.AddComponent<SimpleRpgCamera>());
         GameObject gemShop = Prefab("Test/GemShop", go => go.AddComponent<GemShop>());
-        Prefab("Items/IronSword", go => { });
+        if (Resources.Load<GameObject>("Items/IronSword") == null)
+            Prefab("Items/IronSword", go => { });
         GameObject hud = Hud();
 
         var root = new GameObject("Player");

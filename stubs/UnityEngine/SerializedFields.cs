@@ -27,7 +27,7 @@ namespace UnityEngine
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
 
-        static bool IsSerializableClass(Type t)
+        internal static bool IsSerializableClass(Type t)
         {
             return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
                 && !typeof(Delegate).IsAssignableFrom(t) && t != typeof(string);
