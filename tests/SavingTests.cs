@@ -176,7 +176,23 @@ public class SavingTests : IDisposable
         Assert.Equal(1, SaveSystem.SaveGameManager.SaveGameCount);
         Assert.Equal(SaveGameType.Checkpoint, SaveSystem.SaveGameManager.GetSaveGame(0).Type);
         Assert.True(File.Exists(SaveSystem.SaveGameManager.GetSaveGame(0).SavePath));
-        Assert.False(checkpoint.gameObject.activeSelf);
+        Assert.False(checkpoint.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void CheckpointSavesAgainAfterItsCooldown()
+    {
+        var checkpoint = new GameObject("checkpoint").AddComponent<Checkpoint>();
+        Inspector.Set(checkpoint, "m_cooldown", 1f);
+        var player = new GameObject("player").AddComponent<BoxCollider>();
+        player.gameObject.tag = "Player";
+        checkpoint.SendMessage("OnTriggerEnter", player);
+
+        Steps(45);
+        // The physics engine reports a contact only to an enabled trigger on an active object.
+        Assert.True(checkpoint.gameObject.activeInHierarchy && checkpoint.GetComponent<Collider>().enabled);
+        checkpoint.SendMessage("OnTriggerEnter", player);
+        Assert.Equal(2, m_log.FindAll(line => line.Contains("Game saved")).Count);
     }
 
     [Fact]

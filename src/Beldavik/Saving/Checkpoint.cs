@@ -27,15 +27,14 @@ namespace Beldavik.Saving
         }
 
         /// <summary>
-        /// The whole object is deactivated for the cooldown, so no trigger fires in that time. The
-        /// coroutine keeps running while the object is inactive only if nothing stops it; this is
-        /// Unity behaviour to keep in mind.
+        /// The trigger collider is switched off for the cooldown, so no trigger fires in that time;
+        /// the object stays active, so the coroutine runs on and switches it back on.
         /// </summary>
         IEnumerator WaitCooldown()
         {
-            gameObject.SetActive(false);
+            GetComponent<Collider>().enabled = false;
             yield return new WaitForSeconds(m_cooldown);
-            gameObject.SetActive(true);
+            GetComponent<Collider>().enabled = true;
         }
     }
 }
