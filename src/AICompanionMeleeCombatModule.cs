@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using RAIN.Core;
+using RAIN.Entities;
 using RAIN.Entities.Aspects;
 using RAIN.Serialization;
 using UnityEngine;
@@ -203,8 +204,12 @@ public class AICompanionMeleeCombatModule : AIMeleeCombatModule
         m_character.RestoreEnergy( m_character.Stats.MaxEnergy );
 
         m_characterController.enabled   = true;
-        // Reverses what OnDead did to layer, tag and controller; OnDead switches the RAIN entity
-        // off and this does not turn it back on.
+        // Reverses what OnDead did to the RAIN entity, layer, tag and controller.
+        EntityRig rig = this.AI.Body.GetComponentInChildren<EntityRig>();
+        if (rig != null)
+        {
+            rig.Entity.IsActive = true;
+        }
         this.AI.Body.layer              = 11;
         this.AI.Body.tag                = "Companion";
 

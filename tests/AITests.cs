@@ -168,6 +168,15 @@ public class AITests
 		Assert.Equal((100, "Companion", false), (ally.Health, ally.tag, Get<bool>(ally, "isDead")));
 	}
 
+	[Fact]
+	public void ARevivedCompanionCanBeSeenAgain()
+	{
+		var ally = Npc("ally", Faction.Player, 5, typeof(AIControllerCompanionMelee), new AICompanionMeleeCombatModule());
+		ally.Kill();
+		ally.SendMessage("OnResurected");
+		Assert.True(ally.GetComponentInChildren<EntityRig>().Entity.IsActive);
+	}
+
 	[Fact] // Job 7
 	public void TheDragonReactsBreathesFireThrowsFireballsAndRaisesDust()
 	{
