@@ -37,8 +37,8 @@ public class DisolveBodyEffect : MonoBehaviour
 		m_disolveMaterials = new List<Material[]>();
 		m_originalMaterials = new List<Material[]>();
 
-		// Originals are cached only here; renderers replaced later keep the first cache, so index
-		// i must still line up.
+		// Originals are cached here and again wherever the renderers are replaced, so index i
+		// lines up.
 		CacheOriginalMaterials();
 		CreateDissolveMaterials();
 	}
@@ -51,6 +51,7 @@ public class DisolveBodyEffect : MonoBehaviour
 	void HandleRuntimeCharacterCreated()
 	{
 		m_renderers = GetComponentsInChildren<Renderer>();
+		CacheOriginalMaterials();
 
 		DestroyDissolveMaterials();
 		CreateDissolveMaterials();
@@ -60,6 +61,7 @@ public class DisolveBodyEffect : MonoBehaviour
 	{
 		// Likely invoked by SendMessage, since nothing here calls it directly.
 		m_renderers = GetComponentsInChildren<Renderer>();
+		CacheOriginalMaterials();
 
 		DestroyDissolveMaterials();
 		CreateDissolveMaterials();
@@ -175,6 +177,7 @@ public class DisolveBodyEffect : MonoBehaviour
 
 	void CacheOriginalMaterials()
 	{
+		m_originalMaterials.Clear();
 		for(int i = 0; i < m_renderers.Length; ++i)
 		{
 			m_originalMaterials.Add(m_renderers[i].sharedMaterials);

@@ -69,4 +69,22 @@ public partial class CombatTests
         Assert.Equal("Standard", body.sharedMaterials[0].shader.name);
         Assert.Same(original.GetTexture("_MainTex"), body.sharedMaterials[0].GetTexture("_MainTex"));
     }
+
+    [Fact]
+    public void ADissolveRestoresTheRenderersOfLoadedEquipment()
+    {
+        var ghost = new GameObject("ghost");
+        ghost.SetActive(false);
+        var body = Body(ghost.transform);
+        var dissolve = ghost.AddComponent<DisolveBodyEffect>();
+        Inspector.Set(dissolve, "m_disolveMaterial", new Material(Shader.Find("Dissolve")));
+        Inspector.Set(dissolve, "m_renderers", new[] { body });
+        ghost.SetActive(true);
+        var armour = Body(ghost.transform);
+        ghost.SendMessage("OnAIEquipmentLoaded");
+
+        dissolve.Play();
+        for (int i = 0; i < 12; i++) Engine.Step(0.1f);
+        Assert.Equal("Standard", armour.sharedMaterials[0].shader.name);
+    }
 }
