@@ -79,7 +79,7 @@ public class CustomizationTests
     bool[] Shown() => buttons.Select(b => b.gameObject.activeSelf).ToArray();
 
     /// <summary>The screen as its scene holds it, after its first frame.</summary>
-    void OpenScreen()
+    void OpenScreen(int femaleBodies = 2)
     {
         var root = Go("Creation", null, false);
         ui = root.AddComponent<UICharacterCreationScreen>();
@@ -113,7 +113,7 @@ public class CustomizationTests
             var face = Overlays(G + "Face", 1);
             set["m_" + g + "Customization"] = new CharacterCustomizationSet
             {
-                bodyTypes = Overlays(G + "Body", 2), faceTypes = face, faceMarkings = face, eyebrows = face,
+                bodyTypes = Overlays(G + "Body", G == "M" ? 2 : femaleBodies), faceTypes = face, faceMarkings = face, eyebrows = face,
                 hairTypes = Enumerable.Range(0, G == "M" ? 2 : 3).Select(i => Hair(G + "Hair" + i)).ToArray(),
                 beardTypes = G == "M" ? new[] { Hair("Beard0"), Hair("Beard1") } : new AvatarHair[0],
                 bodyTones = new[] { Color.white }, hairColors = new[] { Color.black, Color.red }, beardColors = new[] { Color.gray, Color.yellow }
@@ -168,6 +168,19 @@ public class CustomizationTests
         Assert.Equal("F", Avatar("warrior").umaData.umaRecipe.raceData.name);
         Assert.Equal(new[] { 0f, 2f, 0.4f }, new[] { sliders.hairType.value, sliders.hairType.maxValue, sliders.height.value });
         Assert.False(sliders.beardType.transform.parent.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ABodyTypeRowHiddenForOneChoiceShowsAgainForMore()
+    {
+        OpenScreen(femaleBodies: 1);
+        GameObject row = sliders.bodyType.transform.parent.gameObject;
+        ui.OnGenderChanged((int)PlayerGender.Female);
+        Steps(1);
+        Assert.False(row.activeSelf);
+        ui.OnGenderChanged((int)PlayerGender.Male);
+        Steps(1);
+        Assert.True(row.activeSelf);
     }
 
     [Fact]

@@ -704,12 +704,10 @@ namespace Beldavik.UI
 			m_sliders.faceMarkings.minValue = 0.0f;
 			m_sliders.faceMarkings.maxValue = Mathf.Max (customizationSet.faceMarkings.Length - 1, 0);
 
-			// A slider with one choice or less is hidden; nothing in this method shows it again.
-			if (customizationSet.bodyTypes.Length <= 1)
-				m_sliders.bodyType.transform.parent.gameObject.SetActive (false);
+			// A slider with one choice or less is hidden, and shown again when there are more.
+			m_sliders.bodyType.transform.parent.gameObject.SetActive (customizationSet.bodyTypes.Length > 1);
 			
-			if (customizationSet.faceTypes.Length <= 1)
-				m_sliders.faceType.transform.parent.gameObject.SetActive (false);
+			m_sliders.faceType.transform.parent.gameObject.SetActive (customizationSet.faceTypes.Length > 1);
 		}
 
 		void UpdateSliderValues (CharacterCreationParameters parameters)
