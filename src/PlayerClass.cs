@@ -81,6 +81,7 @@ public class PlayerClass
 
     private PlayerClassType m_type;
     private CharacterStats m_stats;
+    private PlayerCharacter m_character;
     private int m_health;
     private int m_energy;
     private List<Buff> m_buffs = new List<Buff>();
@@ -161,7 +162,7 @@ public class PlayerClass
                 m_attributes = new CharacterAttributes();
             return m_attributes;
         }
-        set { m_attributes = value; }
+        set { m_attributes = value; CalculateStats(m_character); }
     }
 
     public int BuffCount { get { return m_buffs.Count; } }
@@ -181,6 +182,7 @@ public class PlayerClass
     /// </summary>
     public void CalculateStats(PlayerCharacter character)
     {
+        m_character = character;
         int levelsGained = character != null ? Mathf.Max(character.Level - 1, 0) : 0;
         var stats = new CharacterStats();
 

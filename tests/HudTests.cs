@@ -406,6 +406,7 @@ public class HudTests
         Assert.False(stats.Screen.IsOpen);
         Assert.Equal(3, warrior.AttributePoints);
         Assert.Equal(0, warrior.Attributes.GetAttribute(CharacterAttributeID.Vitality));
+        Assert.Equal(110, warrior.Stats.MaxHealth);
 
         stats.Screen.Open();
         stats.Spend("Wisdom");
