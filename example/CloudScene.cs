@@ -16,18 +16,20 @@ public static class CloudScene
     public static void Build()
     {
         GooglePlayService.IsConnected = true;
-        foreach (string sku in new[] { "gems_100", "no_ads", "gems_500" })
-        {
-            GooglePlayService.Billing.Products.Add(new GoogleProductTemplate
+        // The Play Store's list outlives the scenes: it is filled the first time Main is built only.
+        if (GooglePlayService.Billing.Products.Count == 0)
+            foreach (string sku in new[] { "gems_100", "no_ads", "gems_500" })
             {
-                SKU = sku,
-                Title = sku == "no_ads" ? "No Ads" : sku.Substring(5) + " Gems",
-                Description = sku == "no_ads" ? "Removes the ads for good." : "A pouch of gems.",
-                LocalizedPrice = sku == "gems_100" ? "$0.99" : sku == "no_ads" ? "$2.99" : "$3.99",
-                NonConsumable = sku == "no_ads",
-                Icon = new Sprite { name = sku }
-            });
-        }
+                GooglePlayService.Billing.Products.Add(new GoogleProductTemplate
+                {
+                    SKU = sku,
+                    Title = sku == "no_ads" ? "No Ads" : sku.Substring(5) + " Gems",
+                    Description = sku == "no_ads" ? "Removes the ads for good." : "A pouch of gems.",
+                    LocalizedPrice = sku == "gems_100" ? "$0.99" : sku == "no_ads" ? "$2.99" : "$3.99",
+                    NonConsumable = sku == "no_ads",
+                    Icon = new Sprite { name = sku }
+                });
+            }
 
         MenuStateMachine menus = Ui<MenuStateMachine>("CloudMenus", null, null, false);
         UIDialogBox dialog = Ui<UIDialogBox>("Dialog", menus, null, false);
