@@ -133,11 +133,9 @@ public class PlayerHumanoidController : PlayerController
             {
                 ClassManager.CycleClass();
                 PlayerClassManager classManager = GetComponent<PlayerClassManager>();
-                // CycleClass clears only the Warrior's casting skill, whichever class becomes
-                // current.
-                if (classManager.GetPlayerClass(PlayerClassType.Warrior).castingSkillInstance != null)
+                if (classManager.CurrentClass.castingSkillInstance != null)
                 {
-                    classManager.GetPlayerClass(PlayerClassType.Warrior).castingSkillInstance.IsActive = false;
+                    classManager.CurrentClass.castingSkillInstance.IsActive = false;
                 }
             }
             if (InputManager.GetButtonDown("Interact") && InteractionTarget != null)

@@ -429,8 +429,11 @@ public class ControllerTests
         var log = Log();
         Press("Class_Ranger");
         Assert.Same(rig.Classes.Ranger, rig.Player.CurrentClass);
+        var cast = new SkillInstance(null, null, null) { IsActive = true };
+        rig.Classes.Mage.castingSkillInstance = cast;
         Press("CycleClass");
         Assert.Same(rig.Classes.Mage, rig.Player.CurrentClass);
+        Assert.False(cast.IsActive);
         Press("Class_Warrior");
         Assert.Same(rig.Classes.Warrior, rig.Player.CurrentClass);
 
