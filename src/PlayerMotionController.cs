@@ -1127,11 +1127,11 @@ public abstract class PlayerMotionController : MonoBehaviour
             }
 
             m_syncedHitID = -1;
-            Debug.Log("Attack didn't stagger the player!");
+            Debug.Log("Attack staggered the player!");
         }
         else
         {
-            Debug.Log("Attack staggered the player!");
+            Debug.Log("Attack didn't stagger the player!");
         }
     }
 

@@ -458,8 +458,10 @@ public class ControllerTests
     public void AHitPlaysItsReactionAndDeathWaitsForTheLastLivingClass()
     {
         var rig = Build();
+        var log = Log();
         rig.Root.gameObject.SendMessage("OnHitByAttack", new AttackHitInfo { canStagger = true, position = new Vector3(0f, 1f, 3f) });
         Assert.Equal(0, rig.Animator.GetInteger("HitID"));
+        Assert.Contains("Attack staggered the player!", log);
         Assert.True(rig.Animator.IsTriggerSet("Hit"));
         rig.Root.gameObject.SendMessage("OnHitByAttack", new AttackHitInfo { canStagger = true, position = new Vector3(3f, 1f, 0.5f) });
         Assert.Equal(1, rig.Animator.GetInteger("HitID"));
