@@ -67,7 +67,9 @@ public static class Program
                 GameObject target = Find(words[1]);
                 object argument = words.Length > 3 ? Argument(words[3]) : null;
                 if (words[2] == "OnControllerColliderHit" && argument is Collider) argument = new ControllerColliderHit((Collider)argument);
-                if (target != null) target.SendMessage(words[2], argument);
+                // A physics contact comes before Update; an animation event (any other message) after it.
+                if (target != null && (argument is Collider || argument is ControllerColliderHit)) target.SendMessage(words[2], argument);
+                else if (target != null) Engine.SendAnimationEvent(target, words[2], argument);
                 return 1;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);

@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, MethodInfo[]> s_messages = new Dictionary<string, MethodInfo[]>();
+        static readonly List<Action> s_animationEvents = new List<Action>();
 
         /// <summary>Raised by Reset, so that every part of the stand-in drops what it holds.</summary>
         internal static event Action Resetting;
@@ -34,6 +35,7 @@ namespace UnityEngine
             ForEachStarted("Update");
             RunInvokes();
             ResumeCoroutines(Coroutine.Phase.Update);
+            foreach (Action send in s_animationEvents.ToList()) { s_animationEvents.Remove(send); send(); }
             foreach (MonoBehaviour b in Behaviours())
                 if (b.m_started && b.isActiveAndEnabled && b.GetComponent<Animator>() != null) Call(b, "OnAnimatorMove");
             ForEachStarted("LateUpdate");
@@ -41,6 +43,9 @@ namespace UnityEngine
             RunDestroyQueue();
             if (FrameEnded != null) FrameEnded();
         }
+
+        /// <summary>Stand-in only: sends a message after the coming Update and before OnAnimatorMove, when Unity fires a clip's animation event.</summary>
+        public static void SendAnimationEvent(GameObject target, string method, object value) { s_animationEvents.Add(() => target.SendMessage(method, value)); }
 
         /// <summary>Drops every object, coroutine and registry, and clears time.</summary>
         public static void Reset()
@@ -50,6 +55,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_destroyQueue.Clear();
+            s_animationEvents.Clear();
             Time.Reset();
             if (Resetting != null) Resetting();
         }
