@@ -71,6 +71,10 @@ public static class Program
                 if (target != null && (argument is Collider || argument is ControllerColliderHit)) target.SendMessage(words[2], argument);
                 else if (target != null) Engine.SendAnimationEvent(target, words[2], argument);
                 return 1;
+            case "where":
+                GameObject seen = Find(words[1]);
+                if (seen != null) Console.WriteLine(words[1] + " at " + seen.transform.position);
+                return 0;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);
                 return 1;
