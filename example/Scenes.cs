@@ -23,6 +23,7 @@ public static class Scenes
         Debug.Log("Villager ready: level " + npc.Level + ", health " + npc.Health + "/" + npc.Stats.MaxHealth + ", energy " + npc.Energy + "/" + npc.Stats.MaxEnergy);
 
         PlayerScene.Build();
+        LandScene.Build();
         HudScene.Build();
         CloudScene.Build();
         CombatScene.Build();
