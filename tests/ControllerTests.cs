@@ -452,8 +452,11 @@ public class ControllerTests
         var log = Log();
         Press("Class_Ranger");
         Assert.Same(rig.Classes.Ranger, rig.Player.CurrentClass);
+        var cast = new SkillInstance(null, null, null) { IsActive = true };
+        rig.Classes.Mage.castingSkillInstance = cast;
         Press("CycleClass");
         Assert.Same(rig.Classes.Mage, rig.Player.CurrentClass);
+        Assert.False(cast.IsActive);
         Press("Class_Warrior");
         Assert.Same(rig.Classes.Warrior, rig.Player.CurrentClass);
 
@@ -478,8 +481,10 @@ public class ControllerTests
     public void AHitPlaysItsReactionAndDeathWaitsForTheLastLivingClass()
     {
         var rig = Build();
+        var log = Log();
         rig.Root.gameObject.SendMessage("OnHitByAttack", new AttackHitInfo { canStagger = true, position = new Vector3(0f, 1f, 3f) });
         Assert.Equal(0, rig.Animator.GetInteger("HitID"));
+        Assert.Contains("Attack staggered the player!", log);
         Assert.True(rig.Animator.IsTriggerSet("Hit"));
         rig.Root.gameObject.SendMessage("OnHitByAttack", new AttackHitInfo { canStagger = true, position = new Vector3(3f, 1f, 0.5f) });
         Assert.Equal(1, rig.Animator.GetInteger("HitID"));
