@@ -1,8 +1,8 @@
 // Issue 18's part of the Main scene, as the scene file holds it: a platform 10 m high east of the start (its top from x 27
 // to 33) and seven steps up to it from x 6, each 1.25 m above the last (a jump rises 1.5 m) and starting 3 m further
-// east. Build it after PlayerScene, before the first frame. The class models' animator controller plays the land
-// locomotion through LandClips: on foot, the MoveVertical and MoveHorizontal the game sets become root motion forward
-// (and sideways) at 4 m/s. The stick and the jump's clip event are the host's part:
+// east. The class model prefabs' animator controller (PlayerScene) plays the land locomotion through LandClips: on
+// foot, the MoveVertical and MoveHorizontal the game sets become root motion forward (and sideways) at 4 m/s. The
+// stick and the jump's clip event are the host's part:
 //   axis Vertical 1 | axis Horizontal 1 | axis Vertical 0 ...   the player turns to the stick, walks, stops
 //   button JumpDodgeKick, then send Player/Warrior(Clone) OnJump   a jump: the clip's event lifts the player off
 //   where Player                                                 where the player is
@@ -14,7 +14,6 @@ public static class LandScene
 {
     public static void Build()
     {
-        PlayerController.GetInstance().ClassManager.ForEachClass(pc => pc.model.AddComponent<LandClips>());
         for (int i = 1; i <= 8; i++)
         {
             var box = new GameObject(i < 8 ? "Step" + i : "Platform").AddComponent<BoxCollider>();
@@ -26,7 +25,7 @@ public static class LandScene
 
     /// <summary>The host's part: the land locomotion states of a class model's animator controller, which move the
     /// model at 4 m/s as far as MoveVertical (forward) and MoveHorizontal (right) ask.</summary>
-    class LandClips : MonoBehaviour
+    internal class LandClips : MonoBehaviour
     {
         void Update()
         {

@@ -131,6 +131,7 @@ public static class PlayerScene
             Inspector.Set(motion, "m_groundCheckDistance", 20f);
             Inspector.Set(motion, "m_turnSpeedInExploration", 10f);
             Inspector.Set(motion, "m_autoAimRange", 20f);
+            go.AddComponent<LandScene.LandClips>();
             go.AddComponent<AimIK>();
         });
 
