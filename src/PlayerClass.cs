@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Beldavik.Customization;
+using Beldavik.Saving;
+using UMA;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -289,8 +291,9 @@ public class PlayerClass
     #region Models and sockets
 
     /// <summary>
-    /// Puts an instance of the model prefab under the player (its components wake at once) and
-    /// finds the controller, sockets, avatar and default aim transform on it.
+    /// Puts an instance of the model prefab under the player (its components wake at once),
+    /// finds the controller, sockets, avatar and default aim transform on it, and builds the avatar
+    /// from the class's saved look when the scene has an AvatarGeneratorContext.
     /// </summary>
     public void CreateModel(Transform player)
     {
@@ -305,6 +308,57 @@ public class PlayerClass
         avatarProperties = model.GetComponentInChildren<AvatarPrefabSettings>();
         umaDynamicAvatar = model.GetComponentInChildren<UMADynamicAvatar>();
         defaultAimTransform = string.IsNullOrEmpty(m_defaultAimTransformName) ? null : FindInHierarchy(model.transform, m_defaultAimTransformName);
+
+        AvatarGeneratorContext context = AvatarGeneratorContext.GetInstance();
+        if (context != null)
+            model.AddComponent<RuntimeAvatarGenerator>().GenerateAvatar(umaDynamicAvatar, CreateAvatarRecipe(context));
+    }
+
+    /// <summary>
+    /// The recipe of the look saved for this class at character creation: its gender's template with
+    /// the saved proportions, body, face, eyebrows, markings, hair and beard. With no saved look, the
+    /// male template's default look.
+    /// </summary>
+    private AvatarRecipe CreateAvatarRecipe(AvatarGeneratorContext context)
+    {
+        CustomizationSaveData saved = null;
+        if (SaveSystem.Session.playerStorage != null)
+            SaveSystem.Session.playerStorage.customizations.TryGetValue(m_type, out saved);
+        PlayerCustomization look = saved != null ? new PlayerCustomization(saved) : new PlayerCustomization();
+
+        var recipe = ScriptableObject.CreateInstance<AvatarRecipe>();
+        recipe.avatarTemplate = context.GetAvatarTemplate(saved != null ? saved.gender : PlayerGender.Male);
+        UMADnaHumanoid dna = recipe.humanoidDNA;
+        for (int i = 0; i < dna.Count; i++)
+            dna.SetValue(i, recipe.avatarTemplate.dna.humanoidDNA.GetValue(i));
+        if (saved != null)
+        {
+            dna.breastSize = look.breastSize;
+            dna.upperWeight = look.upperWeight;
+            dna.lowerWeight = look.lowerWeight;
+            dna.waist = look.waist;
+            dna.noseSize = look.noseSize;
+            dna.noseInclination = look.noseInclination;
+            dna.jawsSize = look.jawSize;
+            dna.mouthSize = look.mouthSize;
+            dna.height = look.height;
+        }
+
+        // The generator reads the body type unchecked, so with none the recipe's empty one stays (the
+        // template's skin shows); no face, eyebrow or marking overlay keeps the template's own.
+        if (look.bodyType != null)
+            recipe.bodyType = look.bodyType[0];
+        recipe.faceType = FirstOverlay(look.faceType);
+        recipe.eyebrows = FirstOverlay(look.eyebrows);
+        recipe.faceMarkings = FirstOverlay(look.faceMarkings);
+        recipe.hair = new AvatarHair { hairSlot = look.hairSlot, hairOverlay = FirstOverlay(look.hairOverlay), stubbleSlot = look.hairStubbleSlot, stubbleOverlay = FirstOverlay(look.hairStubbleOverlay) };
+        recipe.beard = new AvatarHair { hairSlot = look.beardSlot, hairOverlay = FirstOverlay(look.beardOverlay), stubbleSlot = look.beardStubbleSlot, stubbleOverlay = FirstOverlay(look.beardStubbleOverlay) };
+        return recipe;
+    }
+
+    private static AvatarOverlay FirstOverlay(AvatarOverlay[] overlays)
+    {
+        return overlays != null ? overlays[0] : null;
     }
 
     /// <summary>

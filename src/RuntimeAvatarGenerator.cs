@@ -37,6 +37,20 @@ public class RuntimeAvatarGenerator : MonoBehaviour
 		GenerateAvatar();
 	}
 	
+	/// <summary>
+	/// Builds the recipe on an avatar that already exists, such as a player class's model: its race
+	/// and humanoid DNA, then its slot list as for a generated avatar, and shows it.
+	/// </summary>
+	public void GenerateAvatar(UMADynamicAvatar umaDynamicAvatar, AvatarRecipe recipe)
+	{
+		m_recipe = recipe;
+		m_umaDynamicAvatar = umaDynamicAvatar;
+		m_umaDynamicAvatar.Initialize();
+		m_umaDynamicAvatar.umaData.umaRecipe.SetRace(recipe.avatarTemplate.race);
+		m_umaDynamicAvatar.umaData.umaRecipe.AddDna(recipe.humanoidDNA);
+		GenerateAvatar();
+	}
+	
 	private void GenerateAvatar()
 	{
 		// The dynamic avatar is created once; later calls only rebuild the slot list on the

@@ -243,6 +243,77 @@ public class CustomizationTests
         Assert.Equal("created updated", events);
     }
 
+    /// <summary>The game scene's avatar context, holding the player's templates.</summary>
+    static void Context()
+    {
+        var context = Go("Context").AddComponent<AvatarGeneratorContext>();
+        Inspector.Set(context, "m_maleAvatarTemplate", Template("M"));
+        Inspector.Set(context, "m_femaleAvatarTemplate", Template("F"));
+    }
+
+    /// <summary>What a class's avatar wears: race, slots and height.</summary>
+    static string Look(PlayerClass pc) => pc.umaDynamicAvatar.umaData.umaRecipe.raceData.name + " " + Slots(pc.umaDynamicAvatar) + " " + pc.umaDynamicAvatar.umaData.umaRecipe.GetDna<UMADnaHumanoid>().height;
+
+    [Fact]
+    public void EachClassWearsItsFinishedLookAndKeepsItOverAQuickSaveAndLoad()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "look-tests-" + System.Guid.NewGuid().ToString("N")));
+        SceneManager.Register("World", () => { });
+        OpenScreen();
+        sliders.hairType.value = sliders.hairColor.value = sliders.beardType.value = 1;
+        sliders.height.value = 0.8f;
+        buttons[0].onClick.Invoke();
+        buttons[0].onClick.Invoke();
+        ui.OnGenderChanged((int)PlayerGender.Female);
+        buttons[2].onClick.Invoke();
+        Steps(3);
+
+        void WearTheirLooks()
+        {
+            Context();
+            PlayerClassManager classes = PlayerTests.Player().GetComponent<PlayerClassManager>();
+            Assert.Equal("M Mtorso Mhands Mlegs Mfeet Mhead Meyes Beard1Stubble Beard1 MHair1Stubble MHair1 Munderwear 0.8", Look(classes.Warrior));
+            Assert.Equal(Color.red, OverlayOf(classes.Warrior.umaDynamicAvatar, "MHair1").colorData.color);
+            Assert.Equal("F Ftorso Fhands Flegs Ffeet Fhead Feyes FHair0Stubble FHair0 Funderwear 0.4", Look(classes.Mage));
+        }
+        WearTheirLooks();
+        SaveSystem.QuickSave();
+        SaveSystem.QuickLoad();
+        Steps(3);
+        WearTheirLooks();
+    }
+
+    [Fact]
+    public void AClassWithNoSavedLookWearsTheMaleTemplatesDefault()
+    {
+        var errors = new List<string>();
+        Application.logMessageReceived += (message, stack, type) => { if (type != LogType.Log) errors.Add(message); };
+        Context();
+        PlayerClass ranger = PlayerTests.Player().GetComponent<PlayerClassManager>().Ranger;
+        Assert.Equal("M Mtorso Mhands Mlegs Mfeet Mhead Meyes Munderwear 0.6", Look(ranger));
+        Assert.Equal("MSkin", OverlayOf(ranger.umaDynamicAvatar, "Mtorso").asset.name);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheBodiesHideWhileTheCameraIsWithinItsFadeDistance()
+    {
+        Context();
+        PlayerHumanoidController player = PlayerTests.Player();
+        player.gameObject.AddComponent<PlayerFadeHelper>();
+        var camera = player.Camera.GetComponent<SimpleRpgCamera>();
+        camera.distance = 0.5f;
+        Steps(1);
+        Assert.False(player.CurrentClass.umaDynamicAvatar.umaData.myRenderer.enabled);
+
+        player.GetComponent<PlayerClassManager>().ChangeClass(PlayerClassType.Mage);
+        Steps(2);
+        Assert.False(player.CurrentClass.umaDynamicAvatar.umaData.myRenderer.enabled);
+        camera.distance = 4f;
+        Steps(1);
+        Assert.True(player.CurrentClass.umaDynamicAvatar.umaData.myRenderer.enabled);
+    }
+
     [Fact]
     public void JawFixEyelashTintAndLipSync()
     {

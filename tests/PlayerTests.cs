@@ -104,6 +104,7 @@ public class PlayerTests
                 go.AddComponent<Animator>();
                 go.AddComponent<PlayerLandMotor>();
                 go.AddComponent<PlayerSwimmingMotor>();
+                go.AddComponent<UMADynamicAvatar>();
                 var sockets = go.AddComponent<AvatarPrefabSettings>();
                 sockets.weaponSockets = new[] { Child(go, "Hip").transform, Child(go, "RightHand").transform };
                 Inspector.Set(go.AddComponent<PlayerClassMotionController>(), "m_playerClassType", type);

@@ -4,18 +4,31 @@ using UnityEngine;
 namespace Beldavik.Customization
 {
     /// <summary>
-    /// Sits once in a scene and hands the scene's UMA generator to the avatars built at run time.
+    /// Sits once in a scene and hands the scene's UMA generator to the avatars built at run time,
+    /// and the player's male and female avatar templates to the player's classes.
     /// </summary>
     public class AvatarGeneratorContext : MonoBehaviour
     {
         [SerializeField]
         private UMAGeneratorBase m_umaGenerator;
+        [SerializeField]
+        private AvatarTemplate m_maleAvatarTemplate;
+        [SerializeField]
+        private AvatarTemplate m_femaleAvatarTemplate;
 
         private static AvatarGeneratorContext m_instance;
 
         public UMAGeneratorBase UMAGenerator
         {
             get { return m_umaGenerator; }
+        }
+
+        /// <summary>
+        /// The player's avatar template of that gender: race, default proportions, skin and bare body.
+        /// </summary>
+        public AvatarTemplate GetAvatarTemplate(PlayerGender gender)
+        {
+            return gender == PlayerGender.Female ? m_femaleAvatarTemplate : m_maleAvatarTemplate;
         }
 
         /// <summary>
