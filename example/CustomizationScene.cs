@@ -3,7 +3,9 @@
 // command: Creation/Next and Creation/Previous switch class (Creation/<Class>Tab too), Creation/Finish stores the
 // three looks and loads the Main scene, Creation/Quit goes back to the main menu (not in the example). The gender
 // comes from a control sending an int: `send Creation OnGenderChanged 1` makes the shown class female. Which class
-// is shown is logged, and the looks in the session when the Main scene loads.
+// is shown is logged, and the looks in the session when the Main scene loads. A slider is dragged by setting its
+// value: `send Creation/hairType/Slider set_value 2.0` (with a decimal point). The Main scene's player wears the looks
+// on the same templates.
 using System.Linq;
 using Beldavik.Customization;
 using Beldavik.Saving;
@@ -115,7 +117,7 @@ public static class CustomizationScene
     }
 
     /// <summary>The race, default proportions, skin and bare body of one gender.</summary>
-    static AvatarTemplate Template(string gender)
+    internal static AvatarTemplate Template(string gender)
     {
         var template = ScriptableObject.CreateInstance<AvatarTemplate>();
         template.name = gender + "Template";

@@ -3,10 +3,16 @@
 // gem-shop prefabs, regeneration and fall damage, standing on the ground. The HUD is HudScene's: build it right after
 // this, before the first frame. Each class change, level up, hit and death is logged. A class's motion controller
 // reports a fall (OnPlayerFallStart/OnPlayerFallEnd) when the player drops from a height, and the fall damage follows.
+// Each class model holds its UMA avatar, built from the class's look saved at character creation (the AvatarGenerator
+// object holds the male and female templates); what each avatar wears is logged when the scene starts. The player's
+// fade helper hides the body while the camera is within its fade distance (1 m): the mouse wheel is
+// `send MainCamera(Clone) Zoom 0.5` (a distance, with a decimal point), and the body's hiding and showing is logged.
 using System;
 using System.IO;
+using System.Linq;
 using Beldavik.Customization;
 using RAIN.Entities;
+using UMA;
 using UnityEngine;
 
 public static class PlayerScene
@@ -30,6 +36,8 @@ public static class PlayerScene
             rpgCamera.aimTarget = Child(go, "AimTarget").transform;
             rpgCamera.aimTarget.localPosition = new Vector3(0f, 0f, 50f);
             rpgCamera.presets.Add(new SimpleRpgCamera.Preset());
+            rpgCamera.fadeDistance = 1f;
+            go.AddComponent<MouseWheel>();
         });
         GameObject gemShop = Prefab("Prefabs/GemShop", go => go.AddComponent<GemShop>());
 
@@ -68,7 +76,22 @@ public static class PlayerScene
         character.DamageTaken += (attacker, amount) => Debug.Log("Player health " + character.Health + " (" + amount + ")");
         player.Dead += () => Debug.Log("Player died");
 
+        // The avatar context holds the player's templates, as the creation screen's inspector does; each class's
+        // avatar is built from its saved look, and the fade helper hides the bodies when the camera comes too close.
+        var avatars = new GameObject("AvatarGenerator").AddComponent<AvatarGeneratorContext>();
+        Inspector.Set(avatars, "m_umaGenerator", avatars.gameObject.AddComponent<UMAGeneratorBase>());
+        Inspector.Set(avatars, "m_maleAvatarTemplate", CustomizationScene.Template("Male"));
+        Inspector.Set(avatars, "m_femaleAvatarTemplate", CustomizationScene.Template("Female"));
+        root.AddComponent<PlayerFadeHelper>();
+
         root.SetActive(true);
+        classes.ForEachClass(pc =>
+        {
+            UMAData.UMARecipe recipe = pc.umaDynamicAvatar.umaData.umaRecipe;
+            string[] hair = recipe.slotDataList.Select(slot => slot.asset.name).Where(name => name.Contains("Hair") || name.Contains("Beard")).ToArray();
+            Debug.Log("Avatar of the " + pc.Type + ": race " + recipe.raceData.name + ", hair and beard " + (hair.Length > 0 ? string.Join(" ", hair) : "none")
+                + ", height " + recipe.GetDna<UMADnaHumanoid>().height);
+        });
         return player;
     }
 
@@ -86,6 +109,7 @@ public static class PlayerScene
             Inspector.Set(landMotor, "m_terminalVelocity", 30f);
             go.AddComponent<PlayerSwimmingMotor>();
             go.AddComponent<PlayerSwimIKController>();
+            go.AddComponent<UMADynamicAvatar>();
             var settings = go.AddComponent<AvatarPrefabSettings>();
             string[] sockets = { "Hip", "Back", "RightHand", "LeftHand" };
             settings.weaponSockets = new Transform[sockets.Length];
@@ -125,5 +149,27 @@ public static class PlayerScene
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
         return go;
+    }
+
+    /// <summary>
+    /// The mouse wheel over the camera: `send MainCamera(Clone) Zoom 0.5` puts the camera at that distance. Logs when
+    /// the current class's body is hidden or shown again.
+    /// </summary>
+    class MouseWheel : MonoBehaviour
+    {
+        bool m_shown = true;
+
+        void Zoom(float distance)
+        {
+            GetComponent<SimpleRpgCamera>().distance = distance;
+        }
+
+        void LateUpdate()
+        {
+            PlayerClass current = PlayerController.GetInstance().CurrentClass;
+            Renderer body = current.umaDynamicAvatar.umaData.myRenderer;
+            if (body != null && body.enabled != m_shown)
+                Debug.Log("Camera at " + GetComponent<SimpleRpgCamera>().distance + " m: the " + current.Type + "'s body is " + ((m_shown = body.enabled) ? "shown" : "hidden"));
+        }
     }
 }
