@@ -289,7 +289,7 @@ public class CustomizationTests
         var errors = new List<string>();
         Application.logMessageReceived += (message, stack, type) => { if (type != LogType.Log) errors.Add(message); };
         Context();
-        PlayerClass ranger = PlayerTests.Player().GetComponent<PlayerClassManager>().Ranger;
+        PlayerClass ranger = PlayerTests.Player(withHud: true).GetComponent<PlayerClassManager>().Ranger;
         Assert.Equal("M Mtorso Mhands Mlegs Mfeet Mhead Meyes Munderwear 0.6", Look(ranger));
         Assert.Equal("MSkin", OverlayOf(ranger.umaDynamicAvatar, "Mtorso").asset.name);
         Assert.Empty(errors);
