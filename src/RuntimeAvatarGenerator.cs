@@ -39,10 +39,12 @@ public class RuntimeAvatarGenerator : MonoBehaviour
 	
 	/// <summary>
 	/// Builds the recipe on an avatar that already exists, such as a player class's model: its race
-	/// and humanoid DNA, then its slot list as for a generated avatar, and shows it.
+	/// and humanoid DNA, then its slot list as for a generated avatar, and shows it. The component
+	/// is switched off, so its Start does not build the avatar a second time.
 	/// </summary>
 	public void GenerateAvatar(UMADynamicAvatar umaDynamicAvatar, AvatarRecipe recipe)
 	{
+		enabled = false;
 		m_recipe = recipe;
 		m_umaDynamicAvatar = umaDynamicAvatar;
 		m_umaDynamicAvatar.Initialize();
