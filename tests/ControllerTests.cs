@@ -17,7 +17,7 @@ using Xunit;
 /// Issue 5: the player controller, input, walking, jumping, combat stance, skills, aiming, touch
 /// controls, through a player built as the scene holds it. Input goes through the InputManager
 /// (a press is read the next frame); the host plays the animator: it sets root motion and sends
-/// the animation events, which Unity fires after Update (see Clip).
+/// the animation events, which Unity fires after Update (see Rig.Event).
 /// </summary>
 public class ControllerTests
 {
@@ -36,37 +36,20 @@ public class ControllerTests
         Resources.Register(ItemDatabase.ResourcePath, new TextAsset(Items));
     }
 
-    /// <summary>Plays the animator's part after the frame's Update, as Unity fires animation events: sends the queued
-    /// events to the model.</summary>
-    internal class Clip : MonoBehaviour
-    {
-        public readonly Queue<KeyValuePair<GameObject, string>> Events = new Queue<KeyValuePair<GameObject, string>>();
-
-        void Update()
-        {
-            while (Events.Count > 0)
-            {
-                var e = Events.Dequeue();
-                e.Key.SendMessage(e.Value, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-    }
-
     /// <summary>What a built player is made of.</summary>
     internal class Rig
     {
         public PlayerHumanoidController Player;
         public PlayerClassManager Classes;
         public EntityRig Entity;
-        public Clip Clip;
 
         public GameObject Model { get { return Player.CurrentClass.model; } }
         public Animator Animator { get { return Model.GetComponent<Animator>(); } }
         public SimpleRpgCamera Camera { get { return Player.Camera.GetComponent<SimpleRpgCamera>(); } }
         public Transform Root { get { return Player.transform; } }
 
-        /// <summary>Sends an animation event of the current model during the next frame.</summary>
-        public void Event(string name) { Clip.Events.Enqueue(new KeyValuePair<GameObject, string>(Model, name)); }
+        /// <summary>Sends an animation event of the current model during the next frame, after its Update.</summary>
+        public void Event(string name) { Engine.SendAnimationEvent(Model, name, null); }
     }
 
     internal static void Steps(int frames) { for (int i = 0; i < frames; i++) Engine.Step(Dt); }
@@ -184,7 +167,6 @@ public class ControllerTests
         Inspector.Set(rig.Player, "m_startClass", startClass);
         root.SetActive(true);
 
-        rig.Clip = new GameObject("Clip").AddComponent<Clip>();
         if (initialise)
         {
             Steps(8);
