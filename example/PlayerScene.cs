@@ -3,7 +3,7 @@
 // gem-shop prefabs, regeneration and fall damage, standing on the ground. The HUD is HudScene's: build it right after
 // this, before the first frame. Each class change, level up, hit and death is logged. A class's motion controller
 // reports a fall (OnPlayerFallStart/OnPlayerFallEnd) when the player drops from a height, and the fall damage follows.
-// The player has its hitbox (Player/Hitbox) and aim; the sword and shield prefabs hit through their trigger colliders;
+// The player has its hitbox (Player/Hitbox) and aim (auto-aim keeps its target until the mouse moves); the sword and shield prefabs hit through their trigger colliders;
 // the Ranger's arrows and the Mage's spells come from projectile sources under the player; each class has one skill
 // (Warrior: Battle Cry, +5 attack power; Ranger: Hunter's Hide, +10 armor; Mage: Arcane Surge, +5 spell power, for
 // 10-15 s), and the Warrior blocks half the hits at random (the shield then takes off 20%). Animation events and
@@ -15,9 +15,10 @@
 //   button Class_Ranger or Class_Mage, then send Player OnInstantiateProjectile, send Player OnFireProjectile: the shot
 //       flies at the target (CombatScene reports its contacts)
 // Each class model holds its UMA avatar, built from the class's look saved at character creation (the AvatarGenerator
-// object holds the male and female templates); what each avatar wears is logged when the scene starts. The player's
-// fade helper hides the body while the camera is within its fade distance (1 m): the mouse wheel is
-// `send MainCamera(Clone) Zoom 0.5` (a distance, with a decimal point), and the body's hiding and showing is logged.
+// object holds the male and female templates and the UMA generator each avatar gets); what each avatar wears is logged
+// when the scene starts. The player's fade helper hides the body while the camera is within its fade distance (1 m):
+// the mouse wheel is `send MainCamera(Clone) Zoom 0.5` (a distance, with a decimal point), and the body's hiding and
+// showing is logged.
 using System;
 using System.IO;
 using System.Linq;
@@ -70,11 +71,11 @@ public static class PlayerScene
         root.AddComponent<PlayerBreathController>();
         PlayerClassManager classes = root.AddComponent<PlayerClassManager>();
 
-        PlayerClass warrior = Class(PlayerClassType.Warrior, 1, 2, new CharacterStats { MaxHealth = 150, MaxEnergy = 40, HealthRegenRate = 2, EnergyRegenRate = 1, Armor = 10, AttackPower = 3, AttackSpeed = 100, DamageMultiplier = 1f },
+        PlayerClass warrior = Class(PlayerClassType.Warrior, 1, 2, new CharacterStats { MaxHealth = 150, MaxEnergy = 40, HealthRegenRate = 2, EnergyRegenRate = 1, Armor = 10, AttackPower = 3, AttackSpeed = 100 },
             LearntSkill("Battle Cry", 1, new SkillRank { energyCost = 30, cooldown = 10f, buffDuration = 10f, attackPower = 5 }));
-        PlayerClass ranger = Class(PlayerClassType.Ranger, 3, -1, new CharacterStats { MaxHealth = 110, MaxEnergy = 60, HealthRegenRate = 1, EnergyRegenRate = 2, Armor = 5, AttackPower = 2, AttackSpeed = 100, DamageMultiplier = 1f },
+        PlayerClass ranger = Class(PlayerClassType.Ranger, 3, -1, new CharacterStats { MaxHealth = 110, MaxEnergy = 60, HealthRegenRate = 1, EnergyRegenRate = 2, Armor = 5, AttackPower = 2, AttackSpeed = 100 },
             LearntSkill("Hunter's Hide", 2, new SkillRank { energyCost = 20, cooldown = 30f, buffDuration = 15f, armor = 10 }));
-        PlayerClass mage = Class(PlayerClassType.Mage, 5, -1, new CharacterStats { MaxHealth = 90, MaxEnergy = 100, HealthRegenRate = 1, EnergyRegenRate = 3, SpellPower = 4, AttackSpeed = 100, DamageMultiplier = 1f },
+        PlayerClass mage = Class(PlayerClassType.Mage, 5, -1, new CharacterStats { MaxHealth = 90, MaxEnergy = 100, HealthRegenRate = 1, EnergyRegenRate = 3, SpellPower = 4, AttackSpeed = 100 },
             LearntSkill("Arcane Surge", 3, new SkillRank { energyCost = 30, cooldown = 30f, buffDuration = 15f, spellPower = 5 }));
         Inspector.Set(warrior, "m_chanceForRandomBlock", 50);
         Inspector.Set(ranger, "quiverProjectile", Projectile(root, "Arrow"));
@@ -122,7 +123,8 @@ public static class PlayerScene
         {
             UMAData.UMARecipe recipe = pc.umaDynamicAvatar.umaData.umaRecipe;
             string[] hair = recipe.slotDataList.Select(slot => slot.asset.name).Where(name => name.Contains("Hair") || name.Contains("Beard")).ToArray();
-            Debug.Log("Avatar of the " + pc.Type + ": race " + recipe.raceData.name + ", hair and beard " + (hair.Length > 0 ? string.Join(" ", hair) : "none")
+            Debug.Log("Avatar of the " + pc.Type + ": generator " + (pc.umaDynamicAvatar.umaGenerator != null ? pc.umaDynamicAvatar.umaGenerator.name : "none")
+                + ", race " + recipe.raceData.name + ", hair and beard " + (hair.Length > 0 ? string.Join(" ", hair) : "none")
                 + ", height " + recipe.GetDna<UMADnaHumanoid>().height);
         });
         return player;
@@ -155,6 +157,7 @@ public static class PlayerScene
             Inspector.Set(motion, "m_groundCheckDistance", 20f);
             Inspector.Set(motion, "m_turnSpeedInExploration", 10f);
             Inspector.Set(motion, "m_autoAimRange", 20f);
+            Inspector.Set(motion, "m_minMouseDeltaToUpdateAutoAimTarget", 0.5f);
             go.AddComponent<LandScene.LandClips>();
             go.AddComponent<AimIK>();
         });

@@ -67,9 +67,13 @@ public static class Program
                 GameObject target = Find(words[1]);
                 object argument = words.Length > 3 ? Argument(words[3]) : null;
                 if (words[2] == "OnControllerColliderHit" && argument is Collider) argument = new ControllerColliderHit((Collider)argument);
-                // A physics contact comes before Update; an animation event (any other message) after it.
-                if (target != null && (argument is Collider || argument is ControllerColliderHit)) target.SendMessage(words[2], argument);
-                else if (target != null) Engine.SendAnimationEvent(target, words[2], argument);
+                // A physics contact comes before Update, and only while both colliders are on; an animation event (any
+                // other message) after Update.
+                Collider other = argument is ControllerColliderHit ? ((ControllerColliderHit)argument).collider : argument as Collider;
+                if (target == null) return 1;
+                if (other == null) Engine.SendAnimationEvent(target, words[2], argument);
+                else if (Contact(target, other)) target.SendMessage(words[2], argument);
+                else Console.WriteLine("No contact: the collider of " + words[1] + " or " + words[3] + " is off");
                 return 1;
             case "where":
                 GameObject seen = Find(words[1]);
@@ -79,6 +83,12 @@ public static class Program
                 Console.WriteLine("Unknown command: " + words[0]);
                 return 1;
         }
+    }
+
+    static bool Contact(GameObject target, Collider other)
+    {
+        Collider own = target.GetComponent<Collider>();
+        return own != null && own.enabled && other.enabled;
     }
 
     static GameObject Find(string path)

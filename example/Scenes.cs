@@ -1,5 +1,5 @@
 // The scenes that Unity would load from the game's scene files, built in code from the game's own components with
-// what the inspector would hold in their fields.
+// what the inspector would hold in their fields. The villager stands 5 m south of the player's start.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -18,6 +18,7 @@ public static class Scenes
         var npc = Build<GenericCharacter>("Villager");
         Inspector.Set(npc, "m_stats", new CharacterStats { MaxHealth = 120, MaxEnergy = 40, Armor = 5 });
         Inspector.Set(npc, "m_level", 3);
+        npc.transform.position = new Vector3(0f, 0f, -5f);
         npc.HealthDepleted += c => Debug.Log(c.name + " died");
         var hitbox = Build<CharacterHitbox>("Hitbox", npc.transform);
         hitbox.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);

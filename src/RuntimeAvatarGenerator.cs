@@ -38,16 +38,19 @@ public class RuntimeAvatarGenerator : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Builds the recipe on an avatar that already exists, such as a player class's model: its race
-	/// and humanoid DNA, then its slot list as for a generated avatar, and shows it. The component
+	/// Builds the recipe on an avatar that already exists, such as a player class's model: the
+	/// scene's generator, its race and humanoid DNA, then its slot list as for a generated avatar, and shows it. The component
 	/// is switched off, so its Start does not build the avatar a second time.
 	/// </summary>
 	public void GenerateAvatar(UMADynamicAvatar umaDynamicAvatar, AvatarRecipe recipe)
 	{
 		enabled = false;
 		m_recipe = recipe;
+		m_umaGenerator = AvatarGeneratorContext.GetInstance().UMAGenerator;
 		m_umaDynamicAvatar = umaDynamicAvatar;
+		m_umaDynamicAvatar.umaGenerator = m_umaGenerator;
 		m_umaDynamicAvatar.Initialize();
+		m_umaDynamicAvatar.umaData.umaGenerator = m_umaGenerator;
 		m_umaDynamicAvatar.umaData.umaRecipe.SetRace(recipe.avatarTemplate.race);
 		m_umaDynamicAvatar.umaData.umaRecipe.AddDna(recipe.humanoidDNA);
 		GenerateAvatar();

@@ -290,6 +290,28 @@ public class ControllerTests
     }
 
     [Fact]
+    public void AWalkerStepsOntoAStepLowerThanTheStepOffsetAndDownOffItUnhurt()
+    {
+        var rig = Build();
+        var kerb = new GameObject("Kerb").AddComponent<BoxCollider>();
+        kerb.size = new Vector3(2f, 0.2f, 2f);
+        kerb.center = new Vector3(0f, 0.1f, 3f);
+        int health = rig.Player.Character.Health;
+        float onKerb = 0f;
+        for (int i = 0; i < 40; i++)
+        {
+            rig.Animator.deltaPosition = Vector3.forward * 0.15f;
+            Engine.Step(Dt);
+            if (Mathf.Abs(rig.Root.position.z - 3f) < 0.5f) onKerb = rig.Root.position.y;
+        }
+
+        Assert.InRange(onKerb, 0.19f, 0.21f);
+        Assert.True(rig.Root.position.z > 5f);
+        Assert.InRange(rig.Root.position.y, -0.01f, 0.01f);
+        Assert.Equal(health, rig.Player.Character.Health);
+    }
+
+    [Fact]
     public void AFallFromAHeightHurtsOnLanding()
     {
         var rig = Build();

@@ -257,9 +257,10 @@ public class CustomizationTests
     }
 
     /// <summary>The game scene's avatar context, holding the player's templates.</summary>
-    static void Context()
+    static void Context(Component parent = null)
     {
-        var context = Go("Context").AddComponent<AvatarGeneratorContext>();
+        var context = Go("Context", parent).AddComponent<AvatarGeneratorContext>();
+        Inspector.Set(context, "m_umaGenerator", context.gameObject.AddComponent<UMAGeneratorBase>());
         Inspector.Set(context, "m_maleAvatarTemplate", Template("M"));
         Inspector.Set(context, "m_femaleAvatarTemplate", Template("F"));
     }
@@ -297,13 +298,20 @@ public class CustomizationTests
     }
 
     [Fact]
-    public void AClassWithNoSavedLookWearsTheMaleTemplatesDefault()
+    public void AClassWithNoSavedLookWearsTheMaleTemplatesDefaultWithTheContextsGeneratorWhateverTheWakeOrder()
     {
         var errors = new List<string>();
         Application.logMessageReceived += (message, stack, type) => { if (type != LogType.Log) errors.Add(message); };
-        Context();
-        PlayerClass ranger = PlayerTests.Player(withHud: true).GetComponent<PlayerClassManager>().Ranger;
+        // Unity wakes a scene's objects in no set order: here the player wakes before the context.
+        GameObject scene = Go("Scene", active: false);
+        PlayerClassManager classes = PlayerTests.Player(withHud: true, parent: scene.transform).GetComponent<PlayerClassManager>();
+        Context(scene.transform);
+        scene.SetActive(true);
+        Steps(3);
+        PlayerClass ranger = classes.Ranger;
         Assert.Equal("M Mtorso Mhands Mlegs Mfeet Mhead Meyes Munderwear 0.6", Look(ranger));
+        Assert.Same(scene.GetComponentInChildren<AvatarGeneratorContext>().UMAGenerator, ranger.umaDynamicAvatar.umaGenerator);
+        Assert.Same(ranger.umaDynamicAvatar.umaGenerator, ranger.umaDynamicAvatar.umaData.umaGenerator);
         Assert.Equal("MSkin", OverlayOf(ranger.umaDynamicAvatar, "Mtorso").asset.name);
         Assert.Empty(errors);
     }

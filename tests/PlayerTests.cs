@@ -77,7 +77,7 @@ public class PlayerTests
     /// fall damage, set up before Awake as a scene load does;
     /// frames then run until it is initialised. Other parts' tests build their player with it too.
     /// </summary>
-    internal static PlayerHumanoidController Player(int healthRegen = 0, int blockChance = 0, bool withHud = false, int warriorWeaponID = 1)
+    internal static PlayerHumanoidController Player(int healthRegen = 0, int blockChance = 0, bool withHud = false, int warriorWeaponID = 1, Transform parent = null)
     {
         // The game's item data, unless the test brought its own.
         if (Resources.Load<TextAsset>(ItemDatabase.ResourcePath) == null)
@@ -90,6 +90,7 @@ public class PlayerTests
 
         var root = new GameObject("Player");
         root.SetActive(false);
+        if (parent != null) root.transform.SetParent(parent, false);
         root.AddComponent<CharacterController>();
         root.AddComponent<PlayerCharacter>();
         root.AddComponent<PlayerCombatController>();

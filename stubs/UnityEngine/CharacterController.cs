@@ -42,8 +42,9 @@ namespace UnityEngine
             bool grounded = false;
             if (motion.y <= 0f)
             {
-                // The highest top under the footprint that the feet stand on, passed through, or can step onto.
-                float contact = skinWidth + 0.02f, reach = Mathf.Max(feetBefore + 1e-4f, feet + stepOffset);
+                // The highest top under the footprint that the feet stand on, passed through, or can step onto (a walker
+                // steps up at most stepOffset above its feet before the move).
+                float contact = skinWidth + 0.02f, reach = isGrounded ? feetBefore + stepOffset : Mathf.Max(feetBefore + 1e-4f, feet + stepOffset);
                 float? ground = null;
                 foreach (Collider c in Physics.SceneColliders())
                 {

@@ -32,10 +32,14 @@ namespace Beldavik.Customization
         }
 
         /// <summary>
-        /// The context of the loaded scene, or null when there is none.
+        /// The context of the loaded scene, also before it has woken, or null when there is none.
         /// </summary>
         public static AvatarGeneratorContext GetInstance()
         {
+            if (m_instance == null)
+            {
+                m_instance = FindObjectOfType<AvatarGeneratorContext>();
+            }
             return m_instance;
         }
 
