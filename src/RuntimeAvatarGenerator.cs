@@ -39,8 +39,9 @@ public class RuntimeAvatarGenerator : MonoBehaviour
 	
 	/// <summary>
 	/// Builds the recipe on an avatar that already exists, such as a player class's model: the
-	/// scene's generator, its race and humanoid DNA, then its slot list as for a generated avatar, and shows it. The component
-	/// is switched off, so its Start does not build the avatar a second time.
+	/// scene's generator, its race and humanoid DNA, then its slot list as for a generated avatar,
+	/// and shows it. The component is switched off, so its Start does not build the avatar a
+	/// second time.
 	/// </summary>
 	public void GenerateAvatar(UMADynamicAvatar umaDynamicAvatar, AvatarRecipe recipe)
 	{
