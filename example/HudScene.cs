@@ -127,7 +127,10 @@ public static class HudScene
         return screen;
     }
 
-    /// <summary>Prints the enemy health bar's name and health when it shows or they change, as the screen would show them.</summary>
+    /// <summary>
+    /// Prints the enemy health bar's name and health when it shows or they change, as the screen would show them, and
+    /// when it hides.
+    /// </summary>
     class ShownBar : MonoBehaviour
     {
         string m_shown;
@@ -142,6 +145,7 @@ public static class HudScene
 
         void OnDisable()
         {
+            if (m_shown != null) Debug.Log("[EnemyHealthBar] hidden");
             m_shown = null;
         }
     }

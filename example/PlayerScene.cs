@@ -3,11 +3,13 @@
 // gem-shop prefabs, regeneration and fall damage, standing on the ground. The HUD is HudScene's: build it right after
 // this, before the first frame. Each class change, level up, hit and death is logged. A class's motion controller
 // reports a fall (OnPlayerFallStart/OnPlayerFallEnd) when the player drops from a height, and the fall damage follows.
-// The player has its hitbox (Player/Hitbox) and aim (auto-aim keeps its target until the mouse moves); the sword and
-// shield prefabs hit through their trigger colliders; the Ranger's arrows and the Mage's spells come from projectile
-// sources under the player; each class has one skill (Warrior: Battle Cry, +5 attack power; Ranger: Hunter's Hide, +10
-// armor; Mage: Arcane Surge, +5 spell power, for 10-15 s), and the Warrior blocks half the hits at random (the shield
-// then takes off 20%). Animation events and contacts are sent:
+// The player has its hitbox (Player/Hitbox) and aim (auto-aim keeps its target until the mouse moves right:
+// `axis Mouse X 1` is a flick, and `axis Mouse X 0` brings it back for the next); the main camera shakes on the
+// player's critical hits ("SwordShake": 0.1 m for 0.3 s), which is logged; the sword and shield prefabs hit through
+// their trigger colliders; the Ranger's arrows and the Mage's spells come from projectile sources under the player;
+// each class has one skill (Warrior: Battle Cry, +5 attack power; Ranger: Hunter's Hide, +10 armor; Mage: Arcane Surge,
+// +5 spell power, for 10-15 s), and the Warrior blocks half the hits at random (the shield then takes off 20%).
+// Animation events and contacts are sent:
 //   send Player OnEnableSwordCollision 1, send Player OnDisableSwordCollision 1    a swing's start and end
 //   send Player/Warrior(Clone)/Hip/IronSword(Clone) OnTriggerEnter Orc/Hitbox     the blade meets the orc (once drawn,
 //       with button SheatheWeapon and send Player OnTakeWeaponFromMountSlot, it is under RightHand instead of Hip)
@@ -55,6 +57,8 @@ public static class PlayerScene
             rpgCamera.presets.Add(new SimpleRpgCamera.Preset());
             rpgCamera.fadeDistance = 1f;
             go.AddComponent<MouseWheel>();
+            // After the rig, so that each frame it shakes the camera about where the rig put it.
+            go.AddComponent<CameraShake>().profiles.Add(new CameraShake.Profile { name = "SwordShake", strength = 0.1f, time = 0.3f });
         });
         GameObject gemShop = Prefab("Prefabs/GemShop", go => go.AddComponent<GemShop>());
 

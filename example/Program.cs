@@ -61,7 +61,8 @@ public static class Program
                 InputManager.SetButton(words[1], false);
                 return 1;
             case "axis":
-                InputManager.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
+                // The value is the last word; the name may hold spaces ("Mouse X").
+                InputManager.SetAxis(string.Join(" ", words, 1, words.Length - 2), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
                 return 1;
             case "send":
                 GameObject target = Find(words[1]);

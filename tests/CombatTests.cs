@@ -232,6 +232,32 @@ public partial class CombatTests
         Assert.Equal(90, orc.Health);
     }
 
+    [Fact]
+    public void APlayersCriticalSwordHitShakesTheMainCameraAboutWhereItStandsWithNoError()
+    {
+        var errors = new List<string>();
+        Application.logMessageReceived += (message, stack, type) => { if (type != LogType.Log) errors.Add(message); };
+        var camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraShake>().profiles.Add(new CameraShake.Profile { name = "SwordShake", strength = 0.1f, time = 0.3f });
+        Popups();
+        var player = Player(withHud: true);
+        player.CurrentClass.Attributes.SetAttribute(CharacterAttributeID.Dexterity, 100);
+        player.CurrentClass.CalculateStats(player.Character);
+        var orc = Fighter("orc", Faction.Enemy, Stats(100, 0));
+        var sword = Sword(player.Character);
+        Engine.Step(0.1f);
+
+        sword.OnEnableCollision();
+        sword.SendMessage("OnTriggerEnter", Hitbox(orc));
+        Engine.Step(0.1f);
+        Assert.InRange(Vector3.Distance(Vector3.zero, camera.transform.position), 0.0001f, 0.18f);
+        Engine.Step(0.3f);
+        Assert.Equal(Vector3.zero, camera.transform.position);
+        Assert.Empty(errors);
+    }
+
     // ---- Job 2: shield bash, blocking ----
 
     [Fact]
