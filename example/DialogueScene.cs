@@ -47,6 +47,7 @@ public static class DialogueScene
         counter.variableName = "Wolves Killed";
         counter.increment = 1;
         counter.maxValue = 3;
+        counter.alert = counter.runLua = true;
         counter.alertMessageOnMax = "All wolves hunted";
         counter.debugLua = true;
         counter.luaCodeOnMax = "Quest['Hunt_Wolves'].State = 'success'";

@@ -68,7 +68,7 @@ public class AICompanionMeleeCombatModule : AIMeleeCombatModule
             this.AI.WorkingMemory.SetItem<float>("distanceToOpponent", float.PositiveInfinity);
             this.AI.WorkingMemory.SetItem<int>( "opponentHealth", 0 );
 
-            this.AI.WorkingMemory.SetItem<bool>("isActiveTarget", true);
+            this.AI.WorkingMemory.SetItem<bool>("isActiveTarget", false);
         }
         
 
@@ -129,7 +129,7 @@ public class AICompanionMeleeCombatModule : AIMeleeCombatModule
                 }
 
                 Character detectedCharacter = aspect.Entity.Form.GetComponent<Character>();
-                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && IsOpponentInFollowRange( detectedCharacter, wanderAnchor, maxFollowDistance ))
+                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && detectedCharacter.Health > 0 && IsOpponentInFollowRange( detectedCharacter, wanderAnchor, maxFollowDistance ))
                 {
                     m_detectedOpponents.Add(detectedCharacter);
                 }

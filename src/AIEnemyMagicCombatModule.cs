@@ -47,8 +47,8 @@ public class AIEnemyMagicCombatModule : AIMagicCombatModule
     }
     
     /// <summary>
-    /// Rebuilds the opponent set from this tick's detections. Detected enemies in follow range are
-    /// registered; registered enemies that are dead or no longer detected are dropped.
+    /// Rebuilds the opponent set from this tick's detections. Living detected enemies in follow range
+    /// are registered; registered enemies that are dead or no longer detected are dropped.
     /// </summary>
     public override void OnValidateOpponents()
     {
@@ -73,7 +73,7 @@ public class AIEnemyMagicCombatModule : AIMagicCombatModule
                              
                 // Only enemies are picked up by detection. Neutral characters join only through
                 // OnHit.
-                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && IsOpponentInFollowRange(detectedCharacter, wanderAnchor, maxFollowDistance)) {
+                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && detectedCharacter.Health > 0 && IsOpponentInFollowRange(detectedCharacter, wanderAnchor, maxFollowDistance)) {
                     m_detectedOpponents.Add(detectedCharacter);
                 }
             }

@@ -61,7 +61,7 @@ public class AIEnemyMeleeCombatModule : AIMeleeCombatModule
                 
                 var detectedCharacter = rainAspect.Entity.Form.GetComponent<Character>();
                 
-                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && IsOpponentInFollowRange(detectedCharacter, wanderAnchor, maxFollowDistance)) {
+                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && detectedCharacter.Health > 0 && IsOpponentInFollowRange(detectedCharacter, wanderAnchor, maxFollowDistance)) {
                     m_detectedOpponents.Add(detectedCharacter);
                 }
             }

@@ -40,8 +40,8 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
     }
     
     /// <summary>
-    /// Each call registers every in-range detected enemy and unregisters registered ones that are
-    /// dead or no longer detected.
+    /// Each call registers every living in-range detected enemy and unregisters registered ones that
+    /// are dead or no longer detected.
     /// </summary>
     public override void OnValidateOpponents()
     {        
@@ -65,7 +65,7 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
                 
                 var detectedCharacter = rainAspect.Entity.Form.GetComponent<Character>();
                 
-                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && IsOpponentInFollowRange(detectedCharacter, wanderAnchor, maxFollowDistance)) {
+                if (RPGUtils.AreCharactersEnemies(m_character, detectedCharacter) && detectedCharacter.Health > 0 && IsOpponentInFollowRange(detectedCharacter, wanderAnchor, maxFollowDistance)) {
                     m_detectedOpponents.Add(detectedCharacter);
                 }
             }

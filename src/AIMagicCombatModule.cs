@@ -141,8 +141,7 @@ public class AIMagicCombatModule : AICombatModule
         else {
             this.AI.WorkingMemory.SetItem<float>("distanceToOpponent", float.PositiveInfinity);
             this.AI.WorkingMemory.SetItem<int>("opponentHealth", 0);
-            // With no opponent, isActiveTarget is true here, unlike the false that AIInit writes.
-            this.AI.WorkingMemory.SetItem<bool>("isActiveTarget", true);
+            this.AI.WorkingMemory.SetItem<bool>("isActiveTarget", false);
             this.AI.WorkingMemory.SetItem<bool>("isFacingOpponent", false);
         }
                 

@@ -118,7 +118,7 @@ public class AIMeleeCombatModule : AICombatModule
         {
             this.AI.WorkingMemory.SetItem<float>("distanceToOpponent", float.PositiveInfinity);
             this.AI.WorkingMemory.SetItem<int>("opponentHealth", 0);
-            this.AI.WorkingMemory.SetItem<bool>("isActiveTarget", true);
+            this.AI.WorkingMemory.SetItem<bool>("isActiveTarget", false);
             this.AI.WorkingMemory.SetItem<bool>("isFacingOpponent", false);
         }
 

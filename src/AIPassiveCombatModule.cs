@@ -99,8 +99,8 @@ public class AIPassiveCombatModule : CustomAIElement
 				Character other = aspect.Entity.Form.GetComponent<Character>();
 
 				// Neutral characters only count as opponents while this character is fleeing or
-				// panicked.
-				if (RPGUtils.AreCharactersEnemies(m_character, other) || (RPGUtils.AreCharactersNeutral(m_character, other) && (IsFleeing || IsPanicked)))
+				// panicked; dead ones never count.
+				if ((RPGUtils.AreCharactersEnemies(m_character, other) || (RPGUtils.AreCharactersNeutral(m_character, other) && (IsFleeing || IsPanicked))) && other.Health > 0)
 					m_detectedOpponents.Add(other);
 			}
 		}

@@ -87,7 +87,7 @@ public class AIRangedCombatModule : AICombatModule
 		{
 			AI.WorkingMemory.SetItem<float>		("distanceToOpponent",		float.PositiveInfinity);
 			AI.WorkingMemory.SetItem<int>		("opponentHealth",			0);
-			AI.WorkingMemory.SetItem<bool>		("isActiveTarget",			true);
+			AI.WorkingMemory.SetItem<bool>		("isActiveTarget",			false);
 			AI.WorkingMemory.SetItem<bool>		("isFacingOpponent",		false);
 		}
 

@@ -349,9 +349,9 @@ public class CreatureAggressiveCombatModule : CustomAIElement
                 // Update the state of this opponent.
                 Character opponent = aspect.Entity.Form.GetComponent<Character>();
 
-                // Don't validate if they are not enemies.
-                if (!RPGUtils.AreCharactersEnemies(m_character, opponent) && 
-                    !(RPGUtils.AreCharactersNeutral(m_character, opponent) && (IsFleeing || IsPanicked)))
+                // Don't validate if they are not enemies, or are dead.
+                if ((!RPGUtils.AreCharactersEnemies(m_character, opponent) && 
+                    !(RPGUtils.AreCharactersNeutral(m_character, opponent) && (IsFleeing || IsPanicked))) || opponent.Health <= 0)
                 {
                     continue;
                 }

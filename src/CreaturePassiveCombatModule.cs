@@ -116,9 +116,9 @@ public class CreaturePassiveCombatModule : CustomAIElement
                 
                 // Update the state of this opponent.
                 Character opponent = aspect.Entity.Form.GetComponent<Character>();
-                // Enemies always count; neutrals count only while fleeing or panicked, by &&
-                // binding tighter than ||.
-                if (!(RPGUtils.AreCharactersEnemies(m_character, opponent) || RPGUtils.AreCharactersNeutral(m_character, opponent) && (IsFleeing || IsPanicked)))
+                // Living enemies always count; living neutrals count only while fleeing or panicked,
+                // by && binding tighter than ||.
+                if (!(RPGUtils.AreCharactersEnemies(m_character, opponent) || RPGUtils.AreCharactersNeutral(m_character, opponent) && (IsFleeing || IsPanicked)) || opponent.Health <= 0)
                 {
                     continue;
                 }

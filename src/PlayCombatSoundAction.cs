@@ -14,8 +14,12 @@ public class PlayCombatSoundAction : MonoBehaviour
 
 	public void Play()
 	{
-		// Only one result is tracked; calling Play again drops the old handle without
-		// unsubscribing from it.
+		// Only one result is tracked; calling Play again unsubscribes from the old handle, so its
+		// end does not clear the new one.
+		if(m_soundResult != null)
+		{
+			m_soundResult.ActingVariation.SoundFinished -= HandleSoundFinished;
+		}
 		m_soundResult = MasterAudio.PlaySound3DFollowTransform(m_soundName, transform);
 
 		if(m_soundResult != null)

@@ -29,9 +29,11 @@ public class PlayerIKController : MonoBehaviour {
 
 	/// <summary>
 	/// This runs through Invoke, so it uses whichever bipedIK the most recent ConfigureFootIK call
-	/// stored.
+	/// stored, or none.
 	/// </summary>
 	private void ActivateBipedIK(){
-		bipedIK.enabled = m_enableFootIK;
+		if ( bipedIK != null ) {
+			bipedIK.enabled = m_enableFootIK;
+		}
 	}
 }

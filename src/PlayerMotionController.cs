@@ -57,7 +57,7 @@ public abstract class PlayerMotionController : MonoBehaviour
     [FormerlySerializedAs("m_rightHandBone")]
     private Transform m_rightHand;
 
-    [FormerlySerializedAs("m_rightHandBone")]
+    [FormerlySerializedAs("m_leftHandBone")]
     [SerializeField]
     private Transform m_leftHand;
 
@@ -672,9 +672,9 @@ public abstract class PlayerMotionController : MonoBehaviour
         var inputMagnitude = Mathf.Sqrt(horizontalRaw * horizontalRaw + verticalRaw * verticalRaw);
         var isStable = m_swimMotor.IsStabilised;
         var shouldDive = InputManager.GetButton("Dive") && !m_activeMotor.IsGrounded && isStable;
-        // Swimming up is offered only when the root is at least 0.1 below the swim surface. This
-        // keeps the input from jittering right at the surface.
-        var shouldSwimUp = InputManager.GetButton("SwimUp") && isStable && RootTransform.position.y < (m_waterVolume.WaterLevel - m_startSwimDepth - 0.1f);
+        // Swimming up is offered only in a water volume, when the root is at least 0.1 below the swim
+        // surface. This keeps the input from jittering right at the surface.
+        var shouldSwimUp = InputManager.GetButton("SwimUp") && isStable && m_waterVolume != null && RootTransform.position.y < (m_waterVolume.WaterLevel - m_startSwimDepth - 0.1f);
         // This runs before input is zeroed, so underwater enter and exit events still fire while
         // the player is not controllable.
         CheckIfSubmerged();
@@ -715,7 +715,7 @@ public abstract class PlayerMotionController : MonoBehaviour
             m_activeMotor.MoveSimple(Animator.deltaPosition * m_swimSpeedScale);
             m_swimMotor.DesiredDepth -= Mathf.Abs(RootTransform.position.y - startY);
         }
-        else if (isSwimmingUp)
+        else if (isSwimmingUp && m_waterVolume != null)
         {
             float swimUp = m_swimUpSpeed * TimeManager.deltaTime;
             var surface = m_waterVolume.WaterLevel - m_startSwimDepth;
@@ -743,7 +743,7 @@ public abstract class PlayerMotionController : MonoBehaviour
                         m_swimMotor.DesiredDepth = RootTransform.position.y;
                     }
                 }
-                else if (m_mainCamera.InputRotation.y < -20.0f)
+                else if (m_mainCamera.InputRotation.y < -20.0f && m_waterVolume != null)
                 {
                     var surface = m_waterVolume.WaterLevel - m_startSwimDepth;
                     if (RootTransform.position.y < surface)

@@ -76,8 +76,13 @@ public class AITests
 
 		hero.transform.position = new Vector3(0, 0, 30);
 		See(orc);
-		Assert.True(!Combat(hero).IsRegistered(orc) && orc.GetComponent<AICombatController>().IsAlerted);
+		Assert.True(!Combat(hero).IsRegistered(orc) && orc.GetComponent<AICombatController>().IsAlerted && !Get<bool>(orc, "isActiveTarget"));
 		Assert.Equal(new Vector3(0, 0, 30), Get<Vector3>(orc, "lastKnownOpponentPosition"));
+
+		// A corpse in sight is no opponent.
+		hero.Kill();
+		See(orc, hero);
+		Assert.False(Combat(orc).IsRegistered(hero));
 	}
 
 	[Fact] // Jobs 2 and 5
@@ -154,7 +159,7 @@ public class AITests
 		Steps(1);
 		Assert.Same(player.gameObject, Get<GameObject>(ally, "player"));
 		Assert.Equal(player.transform.TransformPoint(companion.FollowOffset), Get<Vector3>(ally, "playerFollowTarget"));
-		Assert.True(companion.CanStartConversation);
+		Assert.True(companion.CanStartConversation && !Get<bool>(ally, "isActiveTarget"));
 
 		var wolf = Npc("wolf", Faction.Enemy, 8);
 		See(ally, wolf);

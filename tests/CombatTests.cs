@@ -480,6 +480,19 @@ public partial class CombatTests
         Assert.True(whoosh.IsPlaying);
         Engine.Step(0.2f);
         Assert.False(whoosh.IsPlaying);
+
+        // A second play while a one-shot plays: the one-shot's end leaves the newer, looping sound stoppable.
+        var hum = Part<SoundGroupVariation>("hum", group.transform, typeof(AudioSource));
+        hum.GetComponent<AudioSource>().clip = new AudioClip();
+        hum.GetComponent<AudioSource>().loop = true;
+        hum.gameObject.SetActive(true);
+        Inspector.Set(whoosh, "m_clipLength", 0.1f);
+        swing.Invoke();
+        swing.Invoke();
+        Engine.Step(0.2f);
+        Assert.True(!whoosh.IsPlaying && hum.IsPlaying);
+        sound.Stop();
+        Assert.False(hum.IsPlaying);
     }
 
     // ---- Job 8: test rigs ----
@@ -597,6 +610,16 @@ public partial class CombatTests
         for (int i = 0; i < 3; i++) Engine.Step(0.1f);
         Assert.Null(sockets[1].GetComponentInChildren<PooledProjectile>());
         Assert.False(archer.GetComponentInChildren<Animator>().GetBool("HasArrowInHand"));
+
+        // Without an avatar generator there are no sockets: bow and quiver load all the same.
+        var plain = Fighter("plain", Faction.Enemy, Stats(100, 15)).gameObject;
+        plain.SetActive(false);
+        Inspector.Set(plain.AddComponent<BowIKDummy>(), "m_weaponItemID", 3);
+        Inspector.Set(plain.GetComponent<BowIKDummy>(), "m_quiverItemID", 4);
+        plain.SetActive(true);
+        int arrows = Object.FindObjectsOfType<PooledProjectile>().Length;
+        plain.SendMessage("OnInstantiateProjectile");
+        Assert.Equal(arrows + 1, Object.FindObjectsOfType<PooledProjectile>().Length);
     }
 
     // ---- Damage rules ----

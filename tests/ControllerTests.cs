@@ -175,7 +175,7 @@ public class ControllerTests
     }
 
     /// <summary>Collects what the game logs.</summary>
-    static List<string> Log()
+    internal static List<string> Log()
     {
         var lines = new List<string>();
         Application.logMessageReceived += (condition, stackTrace, type) => lines.Add(condition);

@@ -56,6 +56,7 @@ public class DialogueTests
         counter.variableName = "Wolves Killed";
         counter.increment = increment;
         counter.maxValue = 3;
+        counter.alert = counter.runLua = true;
         counter.alertMessageOnMin = "No wolves left";
         counter.luaCodeOnMin = "Variable['Resets'] = (Variable['Resets'] or 0) + 1";
         counter.alertMessageOnMax = "All wolves hunted";

@@ -164,6 +164,13 @@ public class WaterTests
         Assert.True(!UnderWater(rig) && Playing("waterBubbles") == null && Playing("swimRipple") != null);
         Assert.Equal(30f, rig.Root.GetComponent<PlayerBreathController>().GetAirSupply());
         Assert.False(meter.gameObject.activeSelf);
+
+        // Still swimming up, the shallows lift the swimmer out of deep water before the clip's OnStopSwimming.
+        var log = Log();
+        rig.Root.position = V(0, 1.8f, 0);
+        Steps(2);
+        Assert.True(rig.Animator.IsTriggerSet("EnterExploration"));
+        Assert.DoesNotContain(log, line => line.Contains("Exception"));
     }
 
     [Fact]

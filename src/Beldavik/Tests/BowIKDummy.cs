@@ -271,10 +271,15 @@ namespace Beldavik.Tests
 		}
 
 		/// <summary>
-		/// Returns the first socket whose name matches exactly, or null if none does.
+		/// Returns the first socket whose name matches exactly, or null if none does (as without an
+		/// avatar generator, which leaves no sockets).
 		/// </summary>
 		private Transform FindWeaponSocket(string name)
 		{
+			if (m_weaponSockets == null)
+			{
+				return null;
+			}
 			foreach (Transform socket in m_weaponSockets)
 			{
 				if (socket.name == name)

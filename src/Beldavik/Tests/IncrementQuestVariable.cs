@@ -21,8 +21,8 @@ namespace Beldavik.Tests
         public string luaCodeOnMax;
 
         /// <summary>
-        /// Adds increment and clamps the result to minValue..maxValue. Alerts and Lua run only when
-        /// the value actually changed and lands on a bound.
+        /// Adds increment and clamps the result to minValue..maxValue. Alerts and Lua, where alert and
+        /// runLua allow them, run only when the value actually changed and lands on a bound.
         /// </summary>
         public void Increment()
         {
@@ -40,22 +40,22 @@ namespace Beldavik.Tests
                 // When minValue equals maxValue, only the min branch runs.
                 if (newVariableValue == minValue)
                 {
-                    if (!string.IsNullOrEmpty(alertMessageOnMin))
+                    if (alert && !string.IsNullOrEmpty(alertMessageOnMin))
                     {
                         DialogueManager.ShowAlert(alertMessageOnMin);
                     }
-                    if (!string.IsNullOrEmpty(luaCodeOnMin))
+                    if (runLua && !string.IsNullOrEmpty(luaCodeOnMin))
                     {
                         Lua.Run(luaCodeOnMin, debugLua);
                     }
                 }
                 else if (newVariableValue == maxValue)
                 {
-                    if (!string.IsNullOrEmpty(alertMessageOnMax))
+                    if (alert && !string.IsNullOrEmpty(alertMessageOnMax))
                     {
                         DialogueManager.ShowAlert(alertMessageOnMax);
                     }
-                    if (!string.IsNullOrEmpty(luaCodeOnMax))
+                    if (runLua && !string.IsNullOrEmpty(luaCodeOnMax))
                     {
                         Lua.Run(luaCodeOnMax, debugLua);
                     }
