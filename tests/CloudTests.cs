@@ -105,7 +105,7 @@ public class CloudTests : IDisposable
     }
 
     [Fact]
-    public void SyncMenuListsBothSidesButTheCloudStorageSlotOrSaysItIsNotSignedIn()
+    public void SyncMenuListsAndDownloadsBothSidesButTheCloudStorageSlotOrSaysItIsNotSignedIn()
     {
         SaveSystem.QuickSave();
         SaveSystem.CloudStorage.Save();
@@ -130,6 +130,10 @@ public class CloudTests : IDisposable
         ClickEntry(m_cloud, 0);
         Assert.True(On("download") && !On("upload"));
         Assert.False(highlight.activeSelf);
+
+        Upload(Local(AutoSave), screenshot: new byte[] { 5 });
+        Click("downloadAll");
+        Assert.False(File.Exists(Local(AutoSave).ScreenshotPath));
     }
 
     [Fact]

@@ -167,10 +167,11 @@ public class ItemTests : IDisposable
     }
 
     [Fact]
-    public void GivingMovesInventoryItemsButNotQuestItems()
+    public void GivingMovesInventoryItemsButNotQuestItemsOrFists()
     {
         var inventory = PlayerTests.Player(withHud: true).GetComponent<Inventory>();
         inventory.AddEquipableItem(3);
+        inventory.AddEquipableItem(ItemDatabase.FistsItemID);
         inventory.AddUsableItem(101, 4);
         inventory.AddUsableItem(104, 1);
         var chest = Chest(4, new[] { None, None, None, None });
@@ -187,6 +188,10 @@ public class ItemTests : IDisposable
         Click(screen, "Move");
         Assert.Equal(3, chest.Pages[0].items[0].id);
         Assert.Equal(new[] { 101, 104 }, Ids(screen));
+
+        Click(screen, "MoveAll");
+        Assert.Equal(new[] { 3, 101, -1, -1 }, chest.Pages[0].items.Select(x => x.id));
+        Assert.Equal(new[] { 104 }, Ids(screen));
     }
 
     [Fact]

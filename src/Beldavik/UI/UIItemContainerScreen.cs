@@ -502,8 +502,8 @@ namespace Beldavik.UI
         }
 
         /// <summary>
-        /// Usable pages go first, then equipable pages; stops at the first item that doesn't fully
-        /// fit.
+        /// Usable pages go first, then equipable pages; quest items and Fists stay in the inventory,
+        /// and it stops at the first item that doesn't fully fit.
         /// </summary>
         private void GiveAllItems()
         {
@@ -512,7 +512,7 @@ namespace Beldavik.UI
                 ItemStack[] page = m_inventory.UsableItemPages[p];
                 for(int i = 0; i < page.Length; i += 1)
                 {
-                    if(page[i].id == -1)
+                    if(page[i].id == -1 || !ItemDatabase.GetUsable(page[i].id).CanBeStoredInContainer)
                     {
                         continue;
                     }
@@ -537,7 +537,7 @@ namespace Beldavik.UI
                 ItemStack[] page = m_inventory.EquipableItemPages[p];
                 for(int i = 0; i < page.Length; i += 1)
                 {
-                    if(page[i].id == -1)
+                    if(page[i].id == -1 || page[i].id == ItemDatabase.FistsItemID)
                     {
                         continue;
                     }
@@ -605,8 +605,8 @@ namespace Beldavik.UI
         }
 
         /// <summary>
-        /// Within each page, usables are listed before equipables; the cursor's item type decides
-        /// in which of the two lists the scan resumes.
+        /// Within each page, usables are listed before equipables, and Fists is skipped; the
+        /// cursor's item type decides in which of the two lists the scan resumes.
         /// </summary>
         private bool FindNextPlayerItem(ref int pageIndex, ref int itemIndex, ref ItemType itemType)
         {
@@ -632,7 +632,8 @@ namespace Beldavik.UI
 
                 for(int i = equipableStart; i < m_inventory.MaxSlotsPerPage; i += 1)
                 {
-                    if(m_inventory.GetSlotID(ItemType.Equipable, p, i) != -1)
+                    int id = m_inventory.GetSlotID(ItemType.Equipable, p, i);
+                    if(id != -1 && id != ItemDatabase.FistsItemID)
                     {
                         itemType = ItemType.Equipable;
                         pageIndex = p;

@@ -438,8 +438,8 @@ namespace Beldavik.UI
 
 
 				//We don't ask if we should overwrite in this method as it would be very annoying to go through if there are
-				//a lot of save files to download.
-				if (localSaveGame != null && localSaveGame.Timestamp > cloudSave.Timestamp)
+				//a lot of save files to download. The save system's own cloud slot, hidden from the list, is left too.
+				if ((localSaveGame != null && localSaveGame.Timestamp > cloudSave.Timestamp) || cloudSave.UniqueID == SaveSystem.CloudStorage.SaveID)
 				{
 					continue;
 				}

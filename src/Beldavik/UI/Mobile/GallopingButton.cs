@@ -13,7 +13,7 @@ namespace Beldavik.UI.Mobile
         private void Start()
         {
             var player = PlayerController.GetInstance();
-            // These player events are never unsubscribed here.
+            // These player events are unsubscribed in OnDestroy.
             player.HorseMounted += HandleHorseMounted;
             player.HorseDismounted += HandleHorseDismounted;
 
@@ -32,6 +32,26 @@ namespace Beldavik.UI.Mobile
             else
             {
                 gameObject.SetActive(player.IsRiding);
+            }
+        }
+
+        /// <summary>
+        /// The player and the horse outlive this button (e.g. over a scene change), so its handlers
+        /// are removed from both.
+        /// </summary>
+        private void OnDestroy()
+        {
+            var player = PlayerController.GetInstance();
+            if (player != null)
+            {
+                player.HorseMounted -= HandleHorseMounted;
+                player.HorseDismounted -= HandleHorseDismounted;
+            }
+
+            if (HorseManager.LoadedHorse != null)
+            {
+                HorseManager.LoadedHorse.SwimStarted -= HandleHorseSwimStart;
+                HorseManager.LoadedHorse.SwimEnded -= HandleHorseSwimEnd;
             }
         }
 
