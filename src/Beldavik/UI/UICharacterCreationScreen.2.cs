@@ -190,6 +190,8 @@ namespace Beldavik.UI
 
 			// Only DNA changes here, so the avatar is not given new slots.
 			UpdateAvatarDNA (GetAvatarForPlayerClass (m_playerClass), parameters);
+			// The close-up framing follows the height.
+			UpdatePreview ();
 		}
 
 		public void OnCharacterCreationFinished ()

@@ -200,12 +200,9 @@ namespace Beldavik.UI
             }
             m_buffIcons.Clear();
 
-            // The cap counts buffs before hidden ones are skipped, so hidden buffs use slots: with
-            // a cap of 4 and one hidden buff among the first four, only 3 icons show.
-            int buffCount = Mathf.Min(character.BuffCount, m_maxBuffIcons);
-            // The root stays active even if every counted buff is hidden.
-            m_buffIconRoot.gameObject.SetActive(buffCount > 0);
-            for (int i = 0; i < buffCount; i++)
+            // Hidden buffs are skipped before the cap is counted, so the first visible buffs show, up
+            // to the cap.
+            for (int i = 0; i < character.BuffCount && m_buffIcons.Count < m_maxBuffIcons; i++)
             {
                 Buff buff = character.GetBuff(i);
 
@@ -217,6 +214,8 @@ namespace Beldavik.UI
                     buffIcon.gameObject.SetActive(true);
                 }
             }
+            // The root is shown only while it holds an icon.
+            m_buffIconRoot.gameObject.SetActive(m_buffIcons.Count > 0);
         }
 
         private void HandlePlayerLeveledUp(ILevelingCharacter character)

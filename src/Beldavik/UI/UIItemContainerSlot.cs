@@ -107,6 +107,7 @@ namespace Beldavik.UI
                 }
                 else
                 {
+                    ContentStackSize = 0;
                     m_itemStackSize.gameObject.SetActive(false);
                 }
             }
