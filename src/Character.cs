@@ -62,7 +62,7 @@ public abstract class Character : MonoBehaviour
     /// </summary>
     public void TakeDamage(Character attacker, int amount)
     {
-        var num = Health;
+        var healthBefore = Health;
         TakeDamage(amount);
 
         // The attacker heals by its own LifeOnHit before DamageTaken fires; a null attacker, as in
@@ -70,7 +70,7 @@ public abstract class Character : MonoBehaviour
         if(attacker != null)
             attacker.RestoreLifeOnHit();
 
-        RaiseDamageTakenDelegate(attacker, Health - num);
+        RaiseDamageTakenDelegate(attacker, Health - healthBefore);
     }
 
     /// <summary>
