@@ -120,10 +120,10 @@ public class AIMagicCombatModule : AICombatModule
         
         if (m_opponent != null) {
             
-            Vector3 flankingSlotTransform = this.AI.WorkingMemory.GetItem<Vector3>("flankingSlotPosition");
+            Vector3 flankingSlotPosition = this.AI.WorkingMemory.GetItem<Vector3>("flankingSlotPosition");
             
             this.AI.WorkingMemory.SetItem<float>("distanceToOpponent", CalculateDistanceToTarget(this.AI.Body.transform.position, m_opponent.transform.position));
-            this.AI.WorkingMemory.SetItem<float>("distanceToFlankingSlot", CalculateDistanceToTarget(this.AI.Body.transform.position, flankingSlotTransform));
+            this.AI.WorkingMemory.SetItem<float>("distanceToFlankingSlot", CalculateDistanceToTarget(this.AI.Body.transform.position, flankingSlotPosition));
             this.AI.WorkingMemory.SetItem<Vector3>("lastKnownOpponentPosition", m_opponent.transform.position);  
             this.AI.WorkingMemory.SetItem<int>("opponentHealth", m_opponentCharacter.Health);
             
