@@ -143,29 +143,29 @@ public class AICompanionMeleeCombatModule : AIMeleeCombatModule
         foreach(Character opponent in m_combatController)
         {
             Character opponentCharacter         = opponent.GetComponent<Character>();
-            bool characterToUnregister          = false;
+            bool unregisterOpponent             = false;
 
             // When nothing valid is detected, every registered opponent is dropped.
             if (( opponentCharacter != null && opponentCharacter.Health <= 0 ) || m_detectedOpponents.Count == 0 )
             {
-                characterToUnregister = true;
+                unregisterOpponent = true;
             }
             else
             {
                 // Otherwise an opponent is kept only if it appears in this frame's detected list.
-                characterToUnregister = true;
+                unregisterOpponent = true;
 
                 foreach(Character detectedOpponent in m_detectedOpponents)
                 {
                     if (detectedOpponent == opponent)
                     {
-                        characterToUnregister = false;
+                        unregisterOpponent = false;
                         break;
                     }
                 }
             }
 
-            if ( characterToUnregister )
+            if ( unregisterOpponent )
             {
                 // Removals are queued because unregistering while iterating the controller would
                 // change the collection being enumerated.
