@@ -52,7 +52,7 @@ public static class CombatUtils
         if (prefab == null)
             return null;
 
-        GameObject instance = (GameObject)Object.Instantiate(prefab);
+        GameObject instance = Object.Instantiate(prefab);
         T component = instance.GetComponent<T>();
         if (component == null)
         {
