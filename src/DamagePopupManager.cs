@@ -56,7 +56,7 @@ public class DamagePopupManager : MonoBehaviour
 
 	DamagePopup CreateNewPopup()
 	{
-		GameObject popupObj = (GameObject)Instantiate(m_damagePopupPrefab);
+		GameObject popupObj = Instantiate(m_damagePopupPrefab);
 		// Parented with worldPositionStays false so popups follow the manager, including across
 		// loads when it is kept alive.
 		popupObj.transform.SetParent(transform, false);

@@ -152,7 +152,7 @@ public class DisolveBodyEffect : MonoBehaviour
 
 				// One instance per material slot, so each can have its own textures and _Amount;
 				// these are destroyed in DestroyDissolveMaterials.
-				mats[j] = (Material)Instantiate(m_disolveMaterial);
+				mats[j] = Instantiate(m_disolveMaterial);
 				mats[j].SetTexture("_MainTex", mainTex);
 				mats[j].SetTexture("_BumpTex", bumpTex);
 				mats[j].SetFloat("_Amount", 0.0f);

@@ -93,7 +93,7 @@ public class DragonController : MonoBehaviour {
 	void InitializeFireBreath(){
 
 		// Spawn
-		GameObject fireBreathInstance = GameObject.Instantiate(m_fireBreathPrefab) as GameObject;
+		GameObject fireBreathInstance = GameObject.Instantiate(m_fireBreathPrefab);
 		// Passing false keeps local values, so the next two lines snap the breath exactly onto the
 		// socket.
 		fireBreathInstance.transform.SetParent(m_fireBreathSocket, false);
