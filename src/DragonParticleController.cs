@@ -67,16 +67,16 @@ public class DragonParticleController : MonoBehaviour {
 			bool backLeftFoot = (foot & (1 << BACK_LEFT_FOOT_ID)) != 0;
 			bool backRightFoot = (foot & (1 << BACK_RIGHT_FOOT_ID)) != 0;
 			if(frontLeftFoot){
-				PlayParticleEffect(0);
+				PlayParticleEffect(FRONT_LEFT_FOOT_ID);
 			}
 			if(frontRightFoot){
-				PlayParticleEffect(1);
+				PlayParticleEffect(FRONT_RIGHT_FOOT_ID);
 			}
 			if(backLeftFoot){
-				PlayParticleEffect(2);
+				PlayParticleEffect(BACK_LEFT_FOOT_ID);
 			}
 			if(backRightFoot){
-				PlayParticleEffect(3);
+				PlayParticleEffect(BACK_RIGHT_FOOT_ID);
 			}
 			if(m_camera != null){
 				// One shake per event no matter how many feet landed together.
