@@ -572,8 +572,8 @@ public abstract class PlayerController : MonoBehaviour
     /// </summary>
     public virtual void OnEnableSwordCollision(int sword)
     {
-        bool enableRightSword = sword == 1 || sword == 3;
-        bool enableLeftSword = sword == 2 || sword == 3;
+        bool enableRightSword = sword == SwordStatus.SWORD_RIGHT || sword == SwordStatus.SWORD_BOTH;
+        bool enableLeftSword = sword == SwordStatus.SWORD_LEFT || sword == SwordStatus.SWORD_BOTH;
 
         if (CurrentClass.weaponModels.Count > 0 && enableRightSword)
         {
@@ -596,8 +596,8 @@ public abstract class PlayerController : MonoBehaviour
 
     public virtual void OnDisableSwordCollision(int sword)
     {
-        bool disableRightSword = sword == 1 || sword == 3;
-        bool disableLeftSword = sword == 2 || sword == 3;
+        bool disableRightSword = sword == SwordStatus.SWORD_RIGHT || sword == SwordStatus.SWORD_BOTH;
+        bool disableLeftSword = sword == SwordStatus.SWORD_LEFT || sword == SwordStatus.SWORD_BOTH;
 
         if (CurrentClass.weaponModels.Count > 0 && disableRightSword)
         {
