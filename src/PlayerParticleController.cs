@@ -128,8 +128,8 @@ public class PlayerParticleController : MonoBehaviour {
 	/// presumably makes them follow it, but its meaning is not shown here.
 	/// </summary>
 	private void OnPlayerUnderwaterEnter() {
-		var cameraTransform = m_playerController.CurrentClass.avatarProperties.mouthSocket;
-		m_waterBubbleInstance = m_waterBubbles.Play( cameraTransform, true );
+		var mouthSocket = m_playerController.CurrentClass.avatarProperties.mouthSocket;
+		m_waterBubbleInstance = m_waterBubbles.Play( mouthSocket, true );
 	}
 
 	/// <summary>
