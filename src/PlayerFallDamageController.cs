@@ -30,8 +30,8 @@ public class PlayerFallDamageController : MonoBehaviour {
 
 	private void OnPlayerFallEnd() {
 		// Landing while inside a water volume deals no damage.
-		bool isUnderwater = ( m_playerController.WaterVolume != null );
-		if ( !isUnderwater ) {
+		bool isInWater = ( m_playerController.WaterVolume != null );
+		if ( !isInWater ) {
 			// The curve maps metres fallen to a fraction of MaxHealth. For example, a value of
 			// 0.25 with 200 max health gives 50 damage, with the fraction truncated. A landing
 			// above the start height gives a negative drop.

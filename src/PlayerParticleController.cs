@@ -41,12 +41,12 @@ public class PlayerParticleController : MonoBehaviour {
 	/// active at a time. Outside that state both ripples stop.
 	/// </summary>
 	private void Update() {
-		bool isUnderwater = ( m_playerController.WaterVolume != null );
+		bool isInWater = ( m_playerController.WaterVolume != null );
 		bool isOverWater = !m_playerController.CurrentClass.controller.IsUnderWater;
 
 		bool swimStroke = m_playerController.IsSwimming;
 
-		if ( isUnderwater && isOverWater ) {
+		if ( isInWater && isOverWater ) {
 			if ( swimStroke ) {
 				if ( m_waterRippleInstance != null ) {
 					OnMovingInWaterEnd();
