@@ -187,13 +187,13 @@ public class UnarmedAttackTrigger : UnarmedAttackStatus
     private AttackHitInfo GetAttackHitInfo(Character defender)
     {
         AttackHitInfo hitInfo = new AttackHitInfo();
-        int randomValue = Random.Range(0, 100);
-        int staggerValue = Random.Range(0, 100);
+        int staggerChanceFactor = Random.Range(0, 100);
+        int staggerResistanceFactor = Random.Range(0, 100);
         hitInfo.attacker = m_attacker;
         hitInfo.position = m_impactOffset != null ? m_impactOffset.position : transform.position;
         hitInfo.rotation = m_impactOffset != null ? m_impactOffset.rotation : transform.rotation;
-        hitInfo.canStagger = randomValue < m_attacker.Stats.StaggerChance;
-        hitInfo.canStagger = hitInfo.canStagger && staggerValue > defender.Stats.StaggerResistance;
+        hitInfo.canStagger = staggerChanceFactor < m_attacker.Stats.StaggerChance;
+        hitInfo.canStagger = hitInfo.canStagger && staggerResistanceFactor > defender.Stats.StaggerResistance;
         hitInfo.canBeBlocked = true;
         hitInfo.direction = Utility.FindAttackDirection(m_attacker.transform, defender.transform);
         return hitInfo;
