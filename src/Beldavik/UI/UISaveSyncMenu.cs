@@ -171,7 +171,7 @@ namespace Beldavik.UI
 
 		private UISyncSaveGameEntry CreateEntry(ISaveGame saveGame, Transform saveEntryRoot)
 		{
-			GameObject entryObj = (GameObject)Instantiate(m_saveEntryTemplate);
+			GameObject entryObj = Instantiate(m_saveEntryTemplate);
 			entryObj.transform.SetParent(saveEntryRoot, false);
 			UISyncSaveGameEntry entry = entryObj.GetComponent<UISyncSaveGameEntry>();
 			entry.SetSaveGame(saveGame);
