@@ -503,11 +503,11 @@ namespace Beldavik.UI
 			if (m_selectedEntry.IsCloudSave)
 			{
 				m_loadingDialogBox.Open("Deleting cloud save...");
-				AsyncTask<bool> task2 = m_cloudSaveGameManager.DeleteSaveGame(m_selectedEntry.ID);
-				yield return task2;
+				AsyncTask<bool> deleteTask = m_cloudSaveGameManager.DeleteSaveGame(m_selectedEntry.ID);
+				yield return deleteTask;
 				m_loadingDialogBox.Close();
 
-				if (!task2.Value)
+				if (!deleteTask.Value)
 				{
 					yield return m_dialogBox.Open("Failed to delete save game from the cloud!", UIDialogBox.ButtonLayout.OK);
 				}
