@@ -166,8 +166,8 @@ namespace Beldavik.UI
             }
 
             ItemType itemType = lastIndex >= 0 ? m_slots[lastIndex].Content : ItemType.Usable;
-            int itemPageIndex = lastIndex >= 0 ? m_slots[lastIndex].ContentIndex : -1;
-            int itemIndex = lastIndex >= 0 ? m_slots[lastIndex].ContentPage : 0;
+            int itemIndex = lastIndex >= 0 ? m_slots[lastIndex].ContentIndex : -1;
+            int itemPageIndex = lastIndex >= 0 ? m_slots[lastIndex].ContentPage : 0;
 
             int index = 0;
             bool cleared = false;
@@ -176,11 +176,11 @@ namespace Beldavik.UI
             {
                 if(m_mode == ItemContainerMode.Take)
                 {
-                    success = FindNextContainerItem(ref itemIndex, ref itemPageIndex, ref itemType);
+                    success = FindNextContainerItem(ref itemPageIndex, ref itemIndex, ref itemType);
                 }
                 else
                 {
-                    success = FindNextPlayerItem(ref itemIndex, ref itemPageIndex, ref itemType);
+                    success = FindNextPlayerItem(ref itemPageIndex, ref itemIndex, ref itemType);
                 }
 
                 if(!success)
@@ -196,7 +196,7 @@ namespace Beldavik.UI
                     cleared = true;
                 }
 
-                UpdateSlotContent(itemType, itemIndex, itemPageIndex, index);
+                UpdateSlotContent(itemType, itemPageIndex, itemIndex, index);
                 index += 1;
 
             } while(index < m_slots.Length);
@@ -229,8 +229,8 @@ namespace Beldavik.UI
             }
 
             ItemType itemType = m_slots[firstIndex].Content;
-            int itemPageIndex = m_slots[firstIndex].ContentIndex;
-            int itemIndex = m_slots[firstIndex].ContentPage;
+            int itemIndex = m_slots[firstIndex].ContentIndex;
+            int itemPageIndex = m_slots[firstIndex].ContentPage;
 
             // Slots are filled from the last one backwards so the new page ends just before the
             // item that was first on screen.
@@ -241,11 +241,11 @@ namespace Beldavik.UI
             {
                 if(m_mode == ItemContainerMode.Take)
                 {
-                    success = FindPreviousContainerItem(ref itemIndex, ref itemPageIndex, ref itemType);
+                    success = FindPreviousContainerItem(ref itemPageIndex, ref itemIndex, ref itemType);
                 }
                 else
                 {
-                    success = FindPreviousPlayerItem(ref itemIndex, ref itemPageIndex, ref itemType);
+                    success = FindPreviousPlayerItem(ref itemPageIndex, ref itemIndex, ref itemType);
                 }
 
                 if(!success)
@@ -259,7 +259,7 @@ namespace Beldavik.UI
                     cleared = true;
                 }
 
-                UpdateSlotContent(itemType, itemIndex, itemPageIndex, index);
+                UpdateSlotContent(itemType, itemPageIndex, itemIndex, index);
                 index -= 1;
 
             } while(index >= 0);
