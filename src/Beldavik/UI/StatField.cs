@@ -47,8 +47,8 @@ namespace Beldavik.UI
 		public void UpdateContent()
 		{
 			ICharacterStats stats = m_playerClass.Stats;
-			int value = 0;
-			int value2 = 0;
+			int minDamage = 0;
+			int maxDamage = 0;
 
 			// A stat ID with no case here leaves the texts unchanged, so a newly added stat shows
 			// stale or empty values until a case is written.
@@ -103,15 +103,15 @@ namespace Beldavik.UI
 				case CharacterStatID.PhysicalDamage:
 					// Both ends of the damage range are scaled by attack power, so the value
 					// format needs two placeholders, {0} and {1}.
-					value = RPGUtils.FORMULA_PhysicalDamage(stats.AttackPower, stats.PhysicalDamage.min);
-					value2 = RPGUtils.FORMULA_PhysicalDamage(stats.AttackPower, stats.PhysicalDamage.max);
-					m_statValueText.text = string.Format(m_valueFormat, value, value2);
+					minDamage = RPGUtils.FORMULA_PhysicalDamage(stats.AttackPower, stats.PhysicalDamage.min);
+					maxDamage = RPGUtils.FORMULA_PhysicalDamage(stats.AttackPower, stats.PhysicalDamage.max);
+					m_statValueText.text = string.Format(m_valueFormat, minDamage, maxDamage);
 					m_statTooltipText.text = m_tooltipFormat;
 					break;
 				case CharacterStatID.MagicalDamage:
-					value = RPGUtils.FORMULA_MagicalDamage(stats.SpellPower, stats.MagicalDamage.min);
-					value2 = RPGUtils.FORMULA_MagicalDamage(stats.SpellPower, stats.MagicalDamage.max);
-					m_statValueText.text = string.Format(m_valueFormat, value, value2);
+					minDamage = RPGUtils.FORMULA_MagicalDamage(stats.SpellPower, stats.MagicalDamage.min);
+					maxDamage = RPGUtils.FORMULA_MagicalDamage(stats.SpellPower, stats.MagicalDamage.max);
+					m_statValueText.text = string.Format(m_valueFormat, minDamage, maxDamage);
 					m_statTooltipText.text = m_tooltipFormat;
 					break;
 				case CharacterStatID.FireDamage:
