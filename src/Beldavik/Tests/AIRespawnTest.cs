@@ -70,7 +70,7 @@ namespace Beldavik.Tests
 		/// </summary>
 		private void Spawn(GameObject template)
 		{
-			GameObject instance = Instantiate(template) as GameObject;
+			GameObject instance = Instantiate(template);
 			instance.transform.position = template.transform.position;
 			instance.transform.rotation = template.transform.rotation;
 			instance.SetActive(true);
