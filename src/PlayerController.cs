@@ -248,7 +248,7 @@ public abstract class PlayerController : MonoBehaviour
 
         m_instance = this;
 
-        m_cameraInstance = Instantiate(m_mainCameraPrefab) as GameObject;
+        m_cameraInstance = Instantiate(m_mainCameraPrefab);
 
         SimpleRpgCamera rpgCamera = m_cameraInstance.GetComponent<SimpleRpgCamera>();
         rpgCamera.target = m_targetLookAt;
@@ -263,7 +263,7 @@ public abstract class PlayerController : MonoBehaviour
 
         m_companions = new List<ICompanionNPC>();
 
-        GameObject gemShop = Instantiate(m_gemShopPrefab) as GameObject;
+        GameObject gemShop = Instantiate(m_gemShopPrefab);
         GemItemShop = gemShop.GetComponent<GemShop>();
 
         // Saved class data and start class replace the inspector value before ChangeClass below,
@@ -353,7 +353,7 @@ public abstract class PlayerController : MonoBehaviour
         // SetHUDVisibility goes through UIInterface.Instance, not m_uiInstance.
         if (m_uiPrefab != null)
         {
-            m_uiInstance = Instantiate(m_uiPrefab) as GameObject;
+            m_uiInstance = Instantiate(m_uiPrefab);
             SetHUDVisibility(false);
         }
     }

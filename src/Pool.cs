@@ -74,7 +74,7 @@ public class Pool<T> where T : Component, IPoolable<T>
                 return null;
             }
 
-            GameObject clone = (GameObject)UnityEngine.Object.Instantiate(m_template);
+            GameObject clone = UnityEngine.Object.Instantiate(m_template);
             instance = clone.GetComponent<T>();
             if (instance == null)
             {
